@@ -21,7 +21,6 @@ using System.IO;
 
 using Swissdec.Elm.Viewgen.Plugin.Report.Tax;
 using Swissdec.Elm.Viewgen.Plugin.Report.Tax.sd20130514;
-using ELMStart.Model.Xml.Decoders;
 
 using Swissdec.Elm.Viewgen.Plugin.Barcode.basis;
 using System.Data;

@@ -322,7 +322,7 @@ namespace ELMStart.DataProcessing
 
             // Each mutation reason enum value is tested, and every reason that applies yields its
             // own element dated qstMonth.
-            foreach (DeclarationCategoryReasonMutationType reason in Enum.GetValues(typeof(DeclarationCategoryReasonMutationType)))
+            foreach (DeclarationCategoryReasonMutationType reason in System.Enum.GetValues(typeof(DeclarationCategoryReasonMutationType)))
             {
                 if (Calculator.HasMutationReason(reason, qstMonth))
                 {
@@ -817,7 +817,7 @@ namespace ELMStart.DataProcessing
         private DeclarationCategoryDetailMutationType[] MutationReasonsFromCorrection(CorrectionRecordGroup group, CantonData currentCanton)
         {
             var detailTypes = new List<DeclarationCategoryDetailMutationType>();
-            foreach (DeclarationCategoryReasonMutationType reason in Enum.GetValues(typeof(DeclarationCategoryReasonMutationType)))
+            foreach (DeclarationCategoryReasonMutationType reason in System.Enum.GetValues(typeof(DeclarationCategoryReasonMutationType)))
             {
                 if (Tools.IsMutationReasonSet(group.New.MutationReasons, reason))
                 {

@@ -1,7 +1,6 @@
 using ELMStart.ELM;
 using ELMStart.Helper;
 using ELMStart.Model;
-using ELMStart.DataProcessing.Periods;
 using ELMStart.DataProcessing.Totals;
 using System;
 using System.Data;

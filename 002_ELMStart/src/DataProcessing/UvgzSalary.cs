@@ -134,7 +134,7 @@ namespace ELMStart.DataProcessing
                     InsurancePeriod insurancePeriod = PeriodHdlr.DefinePeriodInsurance(
                         Tools.GetRowDateMax(myDeductions, "ValidFrom"),
                         Tools.GetRowDateMax(myDeductions, "ValidTo"),
-                        IsAhvInsPeriod: true);
+                        AdjustPeriodsToTransmitterYear: true);
 
                     if (insurancePeriod != null)
                     {

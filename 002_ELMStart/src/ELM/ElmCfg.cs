@@ -163,6 +163,11 @@ namespace ELMStart.ELM
 
         public string GetEndpointAddress()
         {
+            // ELM_DISTRIBUTOR_URL points the transmitter at a distributor on this machine (the
+            // stand-in under stubs/Distributor) instead of both addresses below.
+            string localDistributor = Environment.GetEnvironmentVariable("ELM_DISTRIBUTOR_URL");
+            if (!string.IsNullOrEmpty(localDistributor)) { return localDistributor; }
+
             if (Program.ELMMain.Cfg.GetIsTestServer()) { return TestDistributorURL; }
 
             return DistributorURL;

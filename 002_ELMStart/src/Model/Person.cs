@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Drawing;
-using ELMStart.View.Messages;
 
 namespace ELMStart.Model {
     /// <summary>
@@ -9,6 +8,17 @@ namespace ELMStart.Model {
     /// SetState.
     /// </summary>
     public class Person {
+        /// <summary>
+        /// The states that SetState shows with the ok, info and warning icons; any other state is
+        /// an error.
+        /// </summary>
+        public static class States
+        {
+            public const int Ready = 0;
+            public const int Valid = 1;
+            public const int Invalid = 2;
+        }
+
         private System.Drawing.Image _StateIcon;
         private int _State;
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using ELMStart.Common;
 using ELMStart.DataProcessing.Totals.Base;
 using ELMStart.Helper;
 

@@ -216,8 +216,7 @@ namespace ELMStart.Model.Messages.Institutions
                 }
                 foreach (var warning in Result.Warning ?? Enumerable.Empty<NotificationType1>())
                 {
-                    // The icon key here is "warnung", unlike "warning" in the other recipients.
-                    yield return new Dictionary<string, string>() { { "icon", "warnung" }, { "institutionId", this.Id }, { "message", NotificationPrinter.WarningToString(warning) } };
+                    yield return new Dictionary<string, string>() { { "icon", "warning" }, { "institutionId", this.Id }, { "message", NotificationPrinter.WarningToString(warning) } };
                 }
                 if (Result.ItemElementName == ItemChoiceType8.Success)
                 {
