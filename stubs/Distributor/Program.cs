@@ -6,6 +6,7 @@ using ELMStart;
 using ELMStart.ELM;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -307,7 +308,7 @@ namespace Distributor
                 DeclarationCategory = new DeclarationCategoryGeneralType { Entry = g.First().Salary.DeclarationCategory?.Entry, Withdrawal = g.First().Salary.DeclarationCategory?.Withdrawal },
                 Process = ProcessType.Done
             }).ToArray();
-            string quittance = string.Format("AHV/AVS incomes {0:0.00}, ALV/AC incomes {1:0.00}.", salaries.Sum(x => x.Salary.AHVAVSIncome), salaries.Sum(x => x.Salary.ALVACIncome));
+            string quittance = string.Format(CultureInfo.InvariantCulture, "AHV/AVS incomes {0:0.00}, ALV/AC incomes {1:0.00}.", salaries.Sum(x => x.Salary.AHVAVSIncome), salaries.Sum(x => x.Salary.ALVACIncome));
             return new AHVAVSSalaryResultType
             {
                 Info = new[] { Note(quittance) },

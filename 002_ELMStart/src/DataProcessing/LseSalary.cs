@@ -151,13 +151,10 @@ namespace ELMStart.DataProcessing
             DateTime dateFrom = Program.ELMMain.YearStart;
             DateTime dateTo = Program.ELMMain.YearEnd;
 
-            List<DateTime> entryDates = Tools.GetEntryDatesForPeriod(DB, Pid, dateFrom, dateTo);
-            List<DateTime> exitDates = Tools.GetExitDatesForPeriod(DB, Pid, dateFrom, dateTo);
-
-            // With no entry or exit in the year, the employee is reported only because a salary
+            // Without employment in the year, the employee is reported only because a salary
             // was paid. When parameter 26000 shows a positive amount, the period is taken from the
             // previous year's employment, and the amounts are still taken from the current year.
-            if (entryDates.Count == 0 && exitDates.Count == 0)
+            if (!Tools.GetAllPexRecords(DB, Pid, dateFrom, dateTo).Any())
             {
                 //Salary was paid -> 13th salary
                 InsurancePeriod insurance = new InsurancePeriod();

@@ -111,19 +111,15 @@ namespace ELMStart.DataProcessing
 		}
 
 		/// <summary>
-		/// Builds exactly one period per person. When there is salary but no entry or exit in the
-		/// year, the employment dates are taken from the previous year's records. The calculation
+		/// Builds exactly one period per person. When there is salary but no employment in the year,
+		/// the employment dates are taken from the previous year's records. The calculation
 		/// window is always the whole current year, whichever branch runs.
 		/// </summary>
 		protected override void DefinePeriods()
 		{
 			#region Austritt
 
-			bool noEntryDateMeldKg = Tools
-				.GetEntryDatesForPeriod(DB, Pid, Program.ELMMain.YearStart, Program.ELMMain.YearEnd).Count == 0 ? true : false;
-
-			bool noExitDateMeldKg = Tools
-				.GetExitDatesForPeriod(DB, Pid, Program.ELMMain.YearStart, Program.ELMMain.YearEnd).Count == 0 ? true : false;
+			bool notEmployed = !Tools.GetAllPexRecords(DB, Pid, Program.ELMMain.YearStart, Program.ELMMain.YearEnd).Any();
 
 			bool hasSalaryPayments =
 				Tools.GetSalaryValueForPeriod(DB, Pid, Program.ELMMain.Prm.GetValue((int)PrmKey.AHVNumber),
@@ -133,8 +129,8 @@ namespace ELMStart.DataProcessing
 
 			InsurancePeriod oneInsPeriod = new InsurancePeriod();
 
-			// Keine Exit-Meldkategorie im Policen-Zeitraum, aber Lohn
-			if (hasSalaryPayments && noEntryDateMeldKg && noExitDateMeldKg)
+			// Keine Anstellung im Policen-Zeitraum, aber Lohn
+			if (hasSalaryPayments && notEmployed)
 			{
 				oneInsPeriod = GetEmploymentPeriod(Program.ELMMain.YearStart.AddYears(-1), Program.ELMMain.YearEnd.AddYears(-1));
 			}

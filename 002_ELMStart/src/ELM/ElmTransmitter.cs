@@ -123,9 +123,10 @@ namespace ELMStart.ELM
         }
 
         /// <summary>
-        /// Sends the saved request file unchanged (so its signature holds) and stores the reply as
-        /// the "_1" file. The sent declaration is archived under a name of its own, because the
-        /// caller deletes the file it passed in once a reply came. Offline, nothing is sent.
+        /// Sends the saved request file unchanged (so its signature holds). The sent declaration is
+        /// archived as "Sent_&lt;time&gt;_&lt;RequestID&gt;.xml", because the caller deletes the file it
+        /// passed in once a reply came, and the reply is stored under that name plus "_1".
+        /// Offline, nothing is sent.
         /// </summary>
         public DeclareSalaryResponse SendSalaryDeclaration(string requestFilename)
         {
@@ -137,11 +138,13 @@ namespace ELMStart.ELM
 
             XmlDocument declaration = new XmlDocument { PreserveWhitespace = true };
             declaration.Load(requestFilename);
+            string requestId = declaration.GetElementsByTagName("RequestID", SchemaNamespaces.ServiceTypes)[0].InnerText;
+            string sentFilename = Path.Combine(this.RequestXmlPath, SentPrefix + DateTime.Now.ToString("yyyyMMddHHmmss") + "_" + requestId + ".xml");
+            this.ChangeRequestResponseFileName(sentFilename, "1");
             DeclareSalaryResponse response = this.Transmit<DeclareSalaryResponse>("DeclareSalary", declaration.DocumentElement.OuterXml, this.responseFileBase + ".xml");
             if (response != null)
             {
-                string name = Path.GetFileName(requestFilename);
-                declaration.Save(Path.Combine(this.RequestXmlPath, name.StartsWith(SentPrefix) ? name : SentPrefix + name));
+                declaration.Save(sentFilename);
                 Report(MessageTexts.ElmSent, MessageBoxIcon.Information);
             }
             return response;
@@ -197,15 +200,14 @@ namespace ELMStart.ELM
                 return;
             }
 
-            var result = new StringBuilder(Strings.txtCheckInterop + "\n");
+            var result = new StringBuilder(MessageTexts.ResultCheckInterop + ":\n");
             bool ok = CheckTime(response, result);
             ok &= Check(response.ReceivedUmlautString == call.UmlautString, MessageTexts.ErrorSentUmlautStringInvalid, result);
             ok &= Check(response.UmlautString == CheckInteroperabilityRequest.Umlauts, MessageTexts.ErrorRecievedUmlautStringInvalid, result);
             ok &= Check(response.FirstOperand == call.FirstOperand, MessageTexts.ErrorFirstOperandInvalid, result);
             ok &= Check(response.Addition == call.FirstOperand + call.SecondOperand, MessageTexts.ErrorAdditionResultIncrrect, result);
             ok &= Check(response.Subtraction == call.FirstOperand - call.SecondOperand, MessageTexts.ErrorSubstractionResultIncorrect, result);
-            result.AppendLine(MessageTexts.ResultCheckInterop);
-            Report(result.ToString(), ok ? MessageBoxIcon.Information : MessageBoxIcon.Error);
+            Report(result.ToString(), ok ? MessageBoxIcon.Information : MessageBoxIcon.Error, Strings.txtCheckInterop);
         }
 
         /// <summary>
@@ -452,11 +454,11 @@ namespace ELMStart.ELM
         /// A message box with the program's window; without a window (unattended run, tests) the
         /// text goes to the transmitter log in the temp folder.
         /// </summary>
-        private static void Report(string text, MessageBoxIcon icon)
+        private static void Report(string text, MessageBoxIcon icon, string caption = null)
         {
             if (Program.ELMMain.WithGui)
             {
-                MessageBox.Show(Form.ActiveForm, text, Strings.txtInfo, MessageBoxButtons.OK, icon);
+                MessageBox.Show(Form.ActiveForm, text, caption ?? Strings.txtInfo, MessageBoxButtons.OK, icon);
             }
             else
             {

@@ -32,6 +32,6 @@ namespace ELMStart.Model
     public enum SalEffect
     {
         plus = 1,
-        minus = -1
+        minus = 2
     }
 }

@@ -101,7 +101,7 @@ namespace ELMStart.View
             resources.ApplyResources(this.keyColumn, "keyColumn");
             this.descriptionColumn.Name = "descriptionColumn";
             this.descriptionColumn.ReadOnly = true;
-            this.descriptionColumn.AutoSizeMode = DataGridViewAutoSizeColumnMode.AllCells;
+            this.descriptionColumn.AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
             resources.ApplyResources(this.descriptionColumn, "descriptionColumn");
             this.valueColumn.Name = "valueColumn";
             this.valueColumn.AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
