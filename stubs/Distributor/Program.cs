@@ -22,7 +22,7 @@ namespace Distributor
     internal static class Program
     {
         private const string Soap = "http://schemas.xmlsoap.org/soap/envelope/";
-        private const string Statistic = "#BfS-Statistic";
+        private const string StatisticInstitution = "#BfS-Statistic";
 
         private static string folder;
         private static string baseUrl;
@@ -53,7 +53,7 @@ namespace Distributor
             {
                 if (context.Request.HttpMethod == "GET")
                 {
-                    reply = Complete(context.Request.QueryString["job"], context.Request.QueryString["institution"], context.Request.QueryString["AccessKey"], context.Request.QueryString["Password"]);
+                    reply = Complete(context.Request.QueryString["job"], context.Request.QueryString["domain"], context.Request.QueryString["AccessKey"], context.Request.QueryString["Password"]);
                     contentType = "text/html; charset=utf-8";
                 }
                 else
@@ -141,13 +141,13 @@ namespace Distributor
             {
                 JobState = new JobStateType
                 {
-                    AHVAVS = States(jobKey, to.AHVAVS, true, id => CheckAhv(company, id)),
-                    FAKCAF = States(jobKey, to.FAKCAF, true, null),
-                    UVGLAA = States(jobKey, to.UVGLAA, true, null),
-                    UVGZLAAC = States(jobKey, to.UVGZLAAC, true, null),
-                    KTGAMC = States(jobKey, to.KTGAMC, true, null),
-                    TaxAtSource = States(jobKey, to.TaxAtSource, false, null),
-                    Statistic = to.Statistic?.ProcessByDistributor == true ? State(jobKey, Statistic, false, null) : null,
+                    AHVAVS = States(jobKey, "AHVAVS", to.AHVAVS, true, id => CheckAhv(company, id)),
+                    FAKCAF = States(jobKey, "FAKCAF", to.FAKCAF, true, null),
+                    UVGLAA = States(jobKey, "UVGLAA", to.UVGLAA, true, null),
+                    UVGZLAAC = States(jobKey, "UVGZLAAC", to.UVGZLAAC, true, null),
+                    KTGAMC = States(jobKey, "KTGAMC", to.KTGAMC, true, null),
+                    TaxAtSource = States(jobKey, "TaxAtSource", to.TaxAtSource, false, null),
+                    Statistic = to.Statistic?.ProcessByDistributor == true ? State(jobKey, "Statistic", false, null) : null,
                     Tax = to.Tax?.ProcessByDistributor == true ? TaxStates(company) : null
                 }
             };
@@ -158,26 +158,30 @@ namespace Distributor
             return new GetStatusFromDeclareSalaryResponse { JobFinished = true, PlausibilityState = new PlausibilityStateType { Item = notifications } };
         }
 
-        private static WorkingStateType[] States(string jobKey, ControlsMultiType[] selections, bool completion, Func<string, string> check)
+        private static WorkingStateType[] States(string jobKey, string domain, ControlsMultiType[] selections, bool completion, Func<string, string> check)
         {
-            return selections?.Where(s => s.ProcessByDistributor).Select(s => State(jobKey, s.institutionIDRef, completion, check?.Invoke(s.institutionIDRef))).ToArray();
+            return selections?.Where(s => s.ProcessByDistributor).Select(s => State(jobKey, domain, completion, check?.Invoke(s.institutionIDRef))).ToArray();
         }
 
-        private static WorkingStateType State(string jobKey, string institutionId, bool completion, string error)
+        /// <summary>
+        /// The program shows every institution of a domain with the domain's first job state
+        /// (MessageDeserializer), so the completion and its login are kept per domain of a job.
+        /// </summary>
+        private static WorkingStateType State(string jobKey, string domain, bool completion, string error)
         {
             if (error != null)
             {
                 var fault = new FaultStateType { Code = FaultCodeType.ValidationIncomprehensiveData, Error = new[] { Note(error) } };
                 return new WorkingStateType { ItemElementName = ItemChoiceType2.Error, Item = new ErrorResponseType { FaultInformation = new FaultInformationType { FaultState = fault }, EndUserInformation = error } };
             }
-            string[] login = Login(jobKey, institutionId, null);
+            string[] login = Login(jobKey, domain, null);
             var credentials = new CredentialsType { Key = login[1], Password = login[2] };
             var success = new SuccessResponseType { ResponseState = new ResponseStateType { Code = ResponseCodeType.Accepted } };
             if (completion)
             {
                 var page = new CompletionType
                 {
-                    Url = baseUrl + "completion?job=" + jobKey + "&institution=" + Uri.EscapeDataString(institutionId),
+                    Url = baseUrl + "completion?job=" + jobKey + "&domain=" + domain,
                     ExpiryDate = File.GetLastWriteTime(Path.Combine(folder, jobKey + ".xml")).AddDays(30)
                 };
                 success.CompletionAndResult = new CompletionAndResultType { Completion = page, Credentials = credentials };
@@ -205,17 +209,19 @@ namespace Distributor
 
         /// <summary>
         /// Tax quittance per canton of residence (the first workplace's canton for persons living
-        /// abroad), counting the wage statements and annuities.
+        /// abroad; without one they are not counted), counting the wage statements and annuities.
         /// </summary>
         private static TaxWorkingStateType[] TaxStates(CompanyType company)
         {
-            CantonAddressType? workplace = company.CompanyDescription?.Workplace?.FirstOrDefault()?.AddressExtended?.Canton;
+            AddressExtensionType address = company.CompanyDescription?.Workplace?.FirstOrDefault()?.AddressExtended;
+            CantonAddressType? workplace = address?.CantonSpecified == true ? address.Canton : (CantonAddressType?)null;
             return (company.Staff ?? new PersonType[0])
                 .Where(p => p.TaxSalaries != null)
-                .GroupBy(p => p.Particulars.ResidenceCanton == CantonAndEXType.EX ? workplace ?? CantonAddressType.ZH : (CantonAddressType)Enum.Parse(typeof(CantonAddressType), p.Particulars.ResidenceCanton.ToString()))
+                .GroupBy(p => p.Particulars.ResidenceCanton == CantonAndEXType.EX ? workplace : (CantonAddressType)Enum.Parse(typeof(CantonAddressType), p.Particulars.ResidenceCanton.ToString()))
+                .Where(g => g.Key != null)
                 .Select(g => new TaxWorkingStateType
                 {
-                    canton = g.Key,
+                    canton = g.Key.Value,
                     ItemElementName = ItemChoiceType3.Success,
                     Item = new TaxStateSuccessType
                     {
@@ -238,11 +244,11 @@ namespace Distributor
             DeclareSalaryRequest request = Read<DeclareSalaryRequest>(Load(jobKey).DocumentElement);
             CompanyType company = request.SalaryDeclaration.Company;
             AddresseeType to = request.Job?.Addressees ?? new AddresseeType();
-            bool released = Login(jobKey, institutionId, null)[3] == "released";
+            bool Released(string domain) => Login(jobKey, domain, null)[3] == "released";
             var result = new SalaryResultType();
             if (Addressed(to.AHVAVS, institutionId))
             {
-                result.Item = released ? AhvResult(company, institutionId) : new AHVAVSSalaryResultType { ItemElementName = ItemChoiceType4.LookupResult, Item = new ResultStateBaseType() };
+                result.Item = Released("AHVAVS") ? AhvResult(company, institutionId) : new AHVAVSSalaryResultType { ItemElementName = ItemChoiceType4.LookupResult, Item = new ResultStateBaseType() };
             }
             else if (Addressed(to.FAKCAF, institutionId))
             {
@@ -253,13 +259,13 @@ namespace Distributor
                     TotalFAKCAFFamilyIncomeSupplement = g.Sum(x => x.Salary.FAKCAFFamilyIncomeSupplement?.Item ?? 0),
                     TotalFAKCAFFamilyIncomeSupplementSpecified = true
                 }).ToArray();
-                result.Item = released
+                result.Item = Released("FAKCAF")
                     ? new FAKCAFSalaryResultType { ItemElementName = ItemChoiceType8.Success, Item = new FAKCAFSuccessType { FAKCAFQuittanceWithoutCompletion = totals } }
                     : new FAKCAFSalaryResultType { ItemElementName = ItemChoiceType8.PendingProcessingByThirdParty, Item = new ResultStateBaseType() };
             }
             else if (Addressed(to.UVGLAA, institutionId))
             {
-                result.Item = released ? UvgResult(company, institutionId) : new UVGLAASalaryResultType { ItemElementName = ItemChoiceType5.UVGLAAProcessing, Item = new ResultStateBaseType() };
+                result.Item = Released("UVGLAA") ? UvgResult(company, institutionId) : new UVGLAASalaryResultType { ItemElementName = ItemChoiceType5.UVGLAAProcessing, Item = new ResultStateBaseType() };
             }
             else if (Addressed(to.UVGZLAAC, institutionId))
             {
@@ -269,7 +275,7 @@ namespace Distributor
                     UVGZLAACCategoryTotals = CategoryTotals(salaries, s => s.UVGZLAACCode, s => s.UVGZLAACContributorySalary),
                     UVGZLAACMasterTotal = salaries.Sum(x => x.Salary.UVGZLAACContributorySalary)
                 };
-                result.Item = released
+                result.Item = Released("UVGZLAAC")
                     ? new UVGZLAACSalaryResultType { ItemElementName = ItemChoiceType6.UVGZLAACSuccess, Item = new UVGZLAACSuccessType { UVGZLAACQuittanceWithoutCompletion = totals } }
                     : new UVGZLAACSalaryResultType { ItemElementName = ItemChoiceType6.UVGZLAACProcessing, Item = new ResultStateBaseType() };
             }
@@ -277,7 +283,7 @@ namespace Distributor
             {
                 var salaries = Salaries(company, p => p.KTGAMCSalaries, s => s.institutionIDRef, institutionId).ToList();
                 var totals = new KTGAMCTotalsConsumerType { KTGAMCCategoryTotals = CategoryTotals(salaries, s => s.KTGAMCCode, s => s.KTGAMCContributorySalary) };
-                result.Item = released
+                result.Item = Released("KTGAMC")
                     ? new KTGAMCSalaryResultType { ItemElementName = ItemChoiceType7.Success, Item = new KTGAMCSuccessType { KTGAMCQuittanceWithoutCompletion = totals } }
                     : new KTGAMCSalaryResultType { ItemElementName = ItemChoiceType7.PendingProcessingByThirdParty, Item = new ResultStateBaseType() };
             }
@@ -285,7 +291,7 @@ namespace Distributor
             {
                 result.Item = QstResult(company, institutionId);
             }
-            else if (institutionId == Statistic && to.Statistic?.ProcessByDistributor == true)
+            else if (institutionId == StatisticInstitution && to.Statistic?.ProcessByDistributor == true)
             {
                 int persons = company.Staff?.Count(p => p.StatisticSalaries != null) ?? 0;
                 result.Item = new StatisticSalaryResultType { Info = new[] { Note("Statistic salaries received for " + persons + " persons.") }, Item = new StatisticSuccessType() };
@@ -403,32 +409,32 @@ namespace Distributor
 
         /// <summary>
         /// The completion page: with the access key and password of the status reply it releases
-        /// the institution's part of the job.
+        /// the domain's part of the job.
         /// </summary>
-        private static string Complete(string jobKey, string institutionId, string accessKey, string password)
+        private static string Complete(string jobKey, string domain, string accessKey, string password)
         {
             Load(jobKey);
-            string[] login = Login(jobKey, institutionId, null);
+            string[] login = Login(jobKey, domain, null);
             if (login[1] != accessKey || login[2] != password)
             {
                 throw new UnauthorizedAccessException("Access key or password is wrong.");
             }
-            Login(jobKey, institutionId, "released");
-            return "<html><body><p>Completion of " + SecurityElement.Escape(institutionId) + " released.</p></body></html>";
+            Login(jobKey, domain, "released");
+            return "<html><body><p>Completion of " + SecurityElement.Escape(domain) + " released.</p></body></html>";
         }
 
         /// <summary>
-        /// Access key, password and state per institution of a job, kept beside the declaration
-        /// as lines "institution, key, password, state"; made on first use, state set when given.
+        /// Access key, password and state per domain of a job, kept beside the declaration as lines
+        /// "domain, key, password, state"; made on first use, state set when given.
         /// </summary>
-        private static string[] Login(string jobKey, string institutionId, string state)
+        private static string[] Login(string jobKey, string domain, string state)
         {
             string path = Path.Combine(folder, jobKey + ".logins");
             var logins = File.Exists(path) ? File.ReadAllLines(path).Select(l => l.Split('\t')).ToList() : new List<string[]>();
-            string[] login = logins.FirstOrDefault(l => l[0] == institutionId);
+            string[] login = logins.FirstOrDefault(l => l[0] == domain);
             if (login == null)
             {
-                login = new[] { institutionId, Guid.NewGuid().ToString("N").Substring(0, 12), Guid.NewGuid().ToString("N").Substring(0, 12), "open" };
+                login = new[] { domain, Guid.NewGuid().ToString("N").Substring(0, 12), Guid.NewGuid().ToString("N").Substring(0, 12), "open" };
                 logins.Add(login);
             }
             login[3] = state ?? login[3];

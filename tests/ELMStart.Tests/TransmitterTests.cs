@@ -38,7 +38,9 @@ namespace ELMStart.Tests
             if (distributor != null && !distributor.HasExited)
             {
                 distributor.Kill();
+                distributor.WaitForExit();
             }
+            Directory.Delete(folder, true);
         }
 
         [Fact]

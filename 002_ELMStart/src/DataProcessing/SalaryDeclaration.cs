@@ -223,6 +223,8 @@ namespace ELMStart.DataProcessing
           // The workplace description and id are attached to the exception for the caller. A bare
           // throw then rethrows it with its original stack trace.
           fex.Data["source"] = string.Format("Workplace {0} {1}", workplace["Desc"], workplace["WpId"]);
+          fex.Data["WpID"] = workplace["WpId"];
+          fex.Data["WpName"] = workplace["Desc"];
           throw;
         }
         cw++;

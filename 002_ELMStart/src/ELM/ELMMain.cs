@@ -332,9 +332,8 @@ namespace ELMStart.ELM
                 // data" box only shows in that case, and only if that folder holds no PDF.
                 bool useCfgPath = this.OutputFolder == null;
                 bool noData = this.Transm.MakePdfNoGui(request, this.OutputFolder);
-                string[] pdfFileArray = Directory.GetFiles(Program.ELMMain.Cfg.GetValue(21), "*.pdf");
 
-                if ((noData) && useCfgPath && (pdfFileArray.Length == 0))
+                if ((noData) && useCfgPath && (Directory.GetFiles(Program.ELMMain.Cfg.GetValue(21), "*.pdf").Length == 0))
                 {
                     MessageBox.Show(Properties.Strings.txtNoData, Properties.Strings.txtInfo, MessageBoxButtons.OK, MessageBoxIcon.Information);
                 }

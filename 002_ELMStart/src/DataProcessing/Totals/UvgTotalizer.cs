@@ -67,7 +67,7 @@ namespace ELMStart.DataProcessing.Totals
             foreach (UvgTotalType totals in m_UvgList)
             {
                 List<bool> isMalePerPerson = m_SD.Company.Staff
-                    .Select(p => p.UVGLAASalaries?.FirstOrDefault(x => x.institutionIDRef == totals.InstitutionId && m_Insured.ContainsKey(x)))
+                    .Select(p => p?.UVGLAASalaries?.FirstOrDefault(x => x.institutionIDRef == totals.InstitutionId && m_Insured.ContainsKey(x)))
                     .Where(x => x != null).Select(x => m_Insured[x]).ToList();
                 totals.NumberOfMalePersons = isMalePerPerson.Count(x => x);
                 totals.NumberOfFemalePersons = isMalePerPerson.Count(x => !x);
