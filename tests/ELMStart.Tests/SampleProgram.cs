@@ -1,7 +1,11 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Net.Security;
 using System.Reflection;
+using ELMStart.DataProcessing;
 using ELMStart.ELM;
+using ELMStart.Model.Messages;
 using Xunit;
 
 // The tests share one machine-wide settings folder and the static Program.ELMMain.
@@ -59,6 +63,20 @@ namespace ELMStart.Tests
             };
             Program.ELMMain.Prm.SetValue(ElmParameter.Sat_Statistics_AmountHours, "1100");
             return Program.ELMMain;
+        }
+    
+        /// <summary>
+        /// Computes a yearly message of every person for the given domains as CreateYearlyMsg
+        /// does, saves it signed in the request folder and returns it as the archive shows it.
+        /// </summary>
+        public static IMessageInfos SaveYearlyMessage(Action<FilterData> domains)
+        {
+            var filter = new FilterData();
+            domains(filter);
+            DeclareSalaryRequest request = new SalaryDeclaration().DoSwissdec(filter);
+            Program.ELMMain.Transm.SetRequestResponseFileName(request.RequestContext.RequestID);
+            Program.ELMMain.Transm.SaveRequest(ProtectionLevel.Sign, request);
+            return Program.ELMMain.Admin.ReadArchivedMessages().Single(m => m.RequestID == request.RequestContext.RequestID);
         }
     }
 }
