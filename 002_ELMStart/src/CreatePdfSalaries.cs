@@ -41,7 +41,7 @@ namespace ELMStart
 		}
 
 		/// <summary>
-		/// A non-null folder is used only for wage statements, and only when there is no user
+		/// A non-empty folder is used only for wage statements, and only when there is no user
 		/// interface.
 		/// </summary>
 		public CreatePdfSalaries(string outputFolder)
@@ -299,7 +299,7 @@ namespace ELMStart
 				}
 				// With a user interface, or with no folder given, every statement goes into one
 				// file chosen by the user.
-				if (Program.ELMMain.WithGui || OutputFolder == null)
+				if (Program.ELMMain.WithGui || string.IsNullOrEmpty(OutputFolder))
 				{ 
 					string outputFilename = this.GetOutputFilename(string.Format("{0}-{1}.pdf", Strings.txtWageStatement, Program.ELMMain.Year));
 					if (outputFilename == string.Empty)

@@ -364,7 +364,7 @@ namespace ELMStart
                         this.EnableSubstitutionMessageFunction(enable:messageInfos.Progress != Progress.Result && messageInfos.Progress != Progress.Created);
                         this.EnableStatusFunction(false);
                         this.EnableCompletionFunction(false);
-                        this.EnableResultFunction(false);
+                        this.EnableResultFunction(isChangeMessage && messageInfos.Domains.Any(messageDomain => messageDomain.HasResultsPending));
                     }
                     break;
                 case 1:
@@ -1750,7 +1750,7 @@ namespace ELMStart
             // 
             this.institutionID.AutoSizeMode = System.Windows.Forms.DataGridViewAutoSizeColumnMode.None;
             resources.ApplyResources(this.institutionID, "institutionID");
-            this.institutionID.Name = "institutionID";
+            this.institutionID.Name = "institutionId";
             this.institutionID.ReadOnly = true;
             this.institutionID.SortMode = System.Windows.Forms.DataGridViewColumnSortMode.NotSortable;
             // 
@@ -1769,7 +1769,7 @@ namespace ELMStart
             // 
             this.requestID.AutoSizeMode = System.Windows.Forms.DataGridViewAutoSizeColumnMode.None;
             resources.ApplyResources(this.requestID, "requestID");
-            this.requestID.Name = "requestID";
+            this.requestID.Name = "requestId";
             this.requestID.ReadOnly = true;
             this.requestID.SortMode = System.Windows.Forms.DataGridViewColumnSortMode.NotSortable;
             // 

@@ -1,5 +1,8 @@
 using System;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 
 namespace ELMStart.Tests
@@ -11,6 +14,8 @@ namespace ELMStart.Tests
     /// </summary>
     internal static class GuiDriver
     {
+        private static Exception answerError;
+
         /// <summary>
         /// Starts `ELMStart.exe -AppLang=D -AppVersion=1 -Year=2024 -WithGui=1
         /// -FileNameHourLessons=hours.txt` on the sample data, runs the steps on the UI thread once
@@ -18,6 +23,13 @@ namespace ELMStart.Tests
         /// </summary>
         public static int Run(Action<ELMDir> steps, bool reset = true)
         {
+            return Run(steps, reset, "-AppLang=D", "-AppVersion=1", "-Year=2024", "-WithGui=1", "-FileNameHourLessons=hours.txt");
+        }
+
+        /// <summary>As Run, with the given command line.</summary>
+        public static int Run(Action<ELMDir> steps, bool reset, params string[] args)
+        {
+            answerError = null;
             if (reset)
             {
                 SampleProgram.Reset();
@@ -26,6 +38,11 @@ namespace ELMStart.Tests
             EventHandler idle = null;
             idle = (s, e) =>
             {
+                // Message boxes of the window's constructor run before the window is there.
+                if (Program.ELMMain.GUI == null)
+                {
+                    return;
+                }
                 Application.Idle -= idle;
                 try
                 {
@@ -38,8 +55,9 @@ namespace ELMStart.Tests
                 Program.ELMMain.GUI.Close();
             };
             Application.Idle += idle;
-            int code = SampleProgram.Main("-AppLang=D", "-AppVersion=1", "-Year=2024", "-WithGui=1", "-FileNameHourLessons=hours.txt");
+            int code = SampleProgram.Main(args);
             Application.Idle -= idle;
+            error = error ?? answerError;
             if (error != null)
             {
                 throw new Exception("GUI step failed", error);
@@ -62,10 +80,73 @@ namespace ELMStart.Tests
                 {
                     timer.Stop();
                     timer.Dispose();
-                    answer(form);
+                    try
+                    {
+                        answer(form);
+                    }
+                    catch (Exception ex)
+                    {
+                        // A failed answer closes its window, so the test ends instead of waiting.
+                        answerError = answerError ?? ex;
+                        form.Close();
+                    }
                 }
             };
             timer.Start();
+        }
+
+        /// <summary>
+        /// Answers the next SaveFileDialog (under Mono a CommonDialog+DialogForm) with the path,
+        /// as a user types it and presses Save; further paths answer the dialogs that follow.
+        /// </summary>
+        public static void AnswerSaveFileDialog(string path, params string[] next)
+        {
+            Answer("DialogForm", form =>
+            {
+                if (next.Length > 0)
+                {
+                    AnswerSaveFileDialog(next[0], next.Skip(1).ToArray());
+                }
+                object dialog = Field<object>(form, "owner");
+                Field<ComboBox>(dialog, "fileNameComboBox").Text = path;
+                Field<Button>(dialog, "openSaveButton").PerformClick();
+            });
+        }
+
+        /// <summary>A private field of a window (its controls and buttons), searched up its base types.</summary>
+        public static T Field<T>(object owner, string name)
+        {
+            for (Type type = owner.GetType(); type != null; type = type.BaseType)
+            {
+                FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+                if (field != null)
+                {
+                    return (T)field.GetValue(owner);
+                }
+            }
+            throw new MissingFieldException(owner.GetType().Name, name);
+        }
+
+        /// <summary>
+        /// Stands in for the browser that Process.Start(url) opens. Mono on Linux opens none: it
+        /// starts a program of the URL's name when PATH has one, so an executable of that name in
+        /// a folder put first in PATH takes the call. Returns whether it was started (waiting a
+        /// few seconds for it).
+        /// </summary>
+        public static Func<bool> ExpectBrowser(string url)
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "elm-browser");
+            string program = Path.Combine(folder, url);
+            Directory.CreateDirectory(Path.GetDirectoryName(program));
+            File.WriteAllText(program, "#!/bin/sh\ntouch \"$0.opened\"\n");
+            Process.Start("chmod", $"+x \"{program}\"").WaitForExit();
+            File.Delete(program + ".opened");
+            string path = Environment.GetEnvironmentVariable("PATH");
+            if (!path.StartsWith(folder + ":"))
+            {
+                Environment.SetEnvironmentVariable("PATH", folder + ":" + path);
+            }
+            return () => System.Threading.SpinWait.SpinUntil(() => File.Exists(program + ".opened"), 5000);
         }
 
         /// <summary>Closes the next message box with the given result.</summary>

@@ -333,7 +333,7 @@ namespace ELMStart.ELM
                 bool useCfgPath = this.OutputFolder == null;
                 bool noData = this.Transm.MakePdfNoGui(request, this.OutputFolder);
 
-                if ((noData) && useCfgPath && (Directory.GetFiles(Program.ELMMain.Cfg.GetValue(21), "*.pdf").Length == 0))
+                if ((noData) && useCfgPath && (!Directory.Exists(Program.ELMMain.Cfg.GetValue(21)) || Directory.GetFiles(Program.ELMMain.Cfg.GetValue(21), "*.pdf").Length == 0))
                 {
                     MessageBox.Show(Properties.Strings.txtNoData, Properties.Strings.txtInfo, MessageBoxButtons.OK, MessageBoxIcon.Information);
                 }

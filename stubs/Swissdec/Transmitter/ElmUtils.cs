@@ -22,7 +22,9 @@ namespace Swissdec.Elm.Transmitter
         /// </summary>
         public static X509Certificate2 InstallCertificate(StoreName storeName, StoreLocation storeLocation, string file, string password, X509KeyStorageFlags keyStorageFlags)
         {
-            return AddToStore(storeName, storeLocation, new X509Certificate2(File.ReadAllBytes(file), password, keyStorageFlags));
+            var certificate = new X509Certificate2(File.ReadAllBytes(file), password, keyStorageFlags);
+            PersistKey(certificate, storeLocation);
+            return AddToStore(storeName, storeLocation, certificate);
         }
 
         public static void UninstallCertificate(StoreName storeName, StoreLocation storeLocation, string thumbprint)
@@ -60,6 +62,29 @@ namespace Swissdec.Elm.Transmitter
         public static string GetRandomRequestID()
         {
             return Guid.NewGuid().ToString();
+        }
+
+        /// <summary>
+        /// Mono's store keeps the certificate only and reads its key back from the key container
+        /// named after the hash of the certificate's signed part (tbsCertificate): the key goes there.
+        /// </summary>
+        private static void PersistKey(X509Certificate2 certificate, StoreLocation storeLocation)
+        {
+            byte[] raw = certificate.RawData;
+            int start = 2 + (raw[1] & 0x7F) * (raw[1] >> 7);
+            int count = (raw[start + 1] & 0x7F) * (raw[start + 1] >> 7), length = count == 0 ? raw[start + 1] : 0;
+            for (int i = 0; i < count; i++)
+            {
+                length = length * 256 + raw[start + 2 + i];
+            }
+            byte[] hash = HashAlgorithm.Create(certificate.SignatureAlgorithm.FriendlyName.Replace("RSA", string.Empty)).ComputeHash(raw, start, 2 + count + length);
+            var key = new RSACryptoServiceProvider(new CspParameters
+            {
+                KeyContainerName = BitConverter.ToString(hash).Replace("-", string.Empty),
+                Flags = storeLocation == StoreLocation.LocalMachine ? CspProviderFlags.UseMachineKeyStore : CspProviderFlags.NoFlags
+            });
+            key.PersistKeyInCsp = true;
+            key.ImportParameters(((RSA)certificate.PrivateKey).ExportParameters(true));
         }
 
         private static X509Certificate2 AddToStore(StoreName storeName, StoreLocation storeLocation, X509Certificate2 certificate)

@@ -91,10 +91,8 @@ namespace ELMStart.Model.Messages.Institutions
         {
             if (Result != null)
             {
-                // The key is spelled "institutionID" here, unlike "institutionId" in the other
-                // entries; consumers that look up one spelling will not find the other.
-                yield return new Dictionary<string, string>() { { "icon", "ok" }, { "institutionID", Name }, { "message", $"{MessageTexts.TaxNoOfWageStatements}: {Result.NumberOfTaxSalaryTags}" } };
-                yield return new Dictionary<string, string>() { { "icon", "ok" }, { "institutionID", Name }, { "message", $"{MessageTexts.TaxNoOfAnnuities}: {Result.NumberOfTaxAnnuityTags}" } };
+                yield return new Dictionary<string, string>() { { "icon", "ok" }, { "institutionId", Name }, { "message", $"{MessageTexts.TaxNoOfWageStatements}: {Result.NumberOfTaxSalaryTags}" } };
+                yield return new Dictionary<string, string>() { { "icon", "ok" }, { "institutionId", Name }, { "message", $"{MessageTexts.TaxNoOfAnnuities}: {Result.NumberOfTaxAnnuityTags}" } };
             }
             else
                 yield break;

@@ -1,0 +1,256 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Windows.Forms;
+using ELMStart.ELM;
+using ELMStart.Model.Messages;
+using ELMStart.Model.Messages.Institutions;
+using Xunit;
+
+namespace ELMStart.Tests
+{
+    /// <summary>
+    /// The service jobs of the main window as a user runs them: send, status, release and result
+    /// against the distributor stand-in, PDFs, settings, certificate installation, help and close.
+    /// </summary>
+    public class GuiServiceJobsTests
+    {
+        [Fact]
+        public void SendingAMessageMarksItSent()
+        {
+            using (new DistributorStandIn())
+            {
+                SampleProgram.Start();
+                Saved(0);
+                Start(dir =>
+                {
+                    GuiDriver.AnswerMessageBox(DialogResult.OK);
+                    Click(dir, "rbnBtnSend");
+
+                    Assert.Equal("progress_1", Tree(dir).Nodes[0].ImageKey);
+                    Assert.Equal(Progress.Sent, Message(Tree(dir).Nodes[0]).Progress);
+                    Assert.True(GuiDriver.Field<RibbonButton>(dir, "rbnBtnGetState").Enabled);
+                });
+            }
+        }
+
+        [Fact]
+        public void AskingTheStatusShowsTheDistributorsCheck()
+        {
+            using (new DistributorStandIn())
+            {
+                SampleProgram.Start();
+                Saved(1);
+                Start(dir =>
+                {
+                    GuiDriver.AnswerMessageBox(DialogResult.OK);
+                    Click(dir, "rbnBtnGetState");
+
+                    Assert.Equal("progress_2", Tree(dir).Nodes[0].ImageKey);
+                    Tree(dir).SelectedNode = Tree(dir).Nodes[0].Nodes[0].Nodes[0];
+                    Assert.True(GuiDriver.Field<RibbonButton>(dir, "rbnBtnCompletion").Enabled);
+                });
+            }
+        }
+
+        [Fact]
+        public void ReleasingOpensTheCompletionPageWithItsLogin()
+        {
+            using (new DistributorStandIn())
+            {
+                SampleProgram.Start();
+                CompletionInfo completion = Saved(2).Domains.Single().Institutions.Single().Completion;
+                string url = $"{completion.URL}&AccessKey={completion.AccessKey}&Password={completion.Password}";
+                Func<bool> opened = GuiDriver.ExpectBrowser(url);
+                Start(dir =>
+                {
+                    Tree(dir).SelectedNode = Tree(dir).Nodes[0].Nodes[0].Nodes[0];
+                    GuiDriver.AnswerMessageBox(DialogResult.OK);
+                    Click(dir, "rbnBtnCompletion");
+                });
+                Assert.True(opened());
+                // What the browser does with the page.
+                Assert.Contains("released", new WebClient().DownloadString(url));
+            }
+        }
+
+        [Fact]
+        public void ResultsAreFetchedPerInstitutionPerDomainAndPerMessageAndShown()
+        {
+            using (new DistributorStandIn())
+            {
+                SampleProgram.Start();
+                Saved(3, f =>
+                {
+                    f.Do_AHV_EMA = true;
+                    f.ValidFrom = new DateTime(2024, 3, 1);
+                    f.MessageTo = new DateTime(2024, 9, 30);
+                });
+                Saved(3, f => f.Do_AHV = f.Do_UVG = f.Do_KTG = true);
+                Start(dir =>
+                {
+                    Tree(dir).SelectedNode = Domain<AhvYearlyInstitution>(dir).Nodes[0];
+                    GuiDriver.AnswerMessageBox(DialogResult.OK);
+                    Click(dir, "rbnBtnGetResult");
+                    Assert.Equal("progress_full", Domain<AhvYearlyInstitution>(dir).ImageKey);
+                    Assert.Equal("progress_2", Domain<UvgInstitution>(dir).ImageKey);
+
+                    Tree(dir).SelectedNode = Domain<UvgInstitution>(dir);
+                    Click(dir, "rbnBtnGetResult");
+                    Assert.Equal("progress_full", Domain<UvgInstitution>(dir).ImageKey);
+                    Assert.Equal("progress_2", Domain<KtgInstitution>(dir).ImageKey);
+
+                    // Per message for the AHV entry/exit message, whose PDF waits for all results.
+                    Tree(dir).SelectedNode = Tree(dir).Nodes[1];
+                    Click(dir, "rbnBtnGetResult");
+                    Assert.Equal("progress_full", Tree(dir).Nodes[1].ImageKey);
+
+                    // The grid shows the quittance of the selected institution.
+                    Tree(dir).SelectedNode = Domain<AhvYearlyInstitution>(dir).Nodes[0];
+                    var grid = GuiDriver.Field<DataGridView>(dir, "messagesGrid");
+                    Assert.Contains(grid.Rows.Cast<DataGridViewRow>(), row => $"{row.Cells["message"].Value}".Contains("AHV/AVS incomes"));
+                });
+            }
+        }
+
+        [Fact]
+        public void PdfsOfAMessageADomainAndAnInstitutionAreWrittenWhereTheUserSaysAndASchemaErrorIsShown()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "elm-pdf-" + Path.GetRandomFileName()) + Path.DirectorySeparatorChar;
+            Directory.CreateDirectory(folder);
+            SampleProgram.Start();
+            string request = Saved(0, f => f.Do_UVG = f.Do_KTG = true).Filename;
+            string errorText = null;
+            Start(dir =>
+            {
+                GuiDriver.AnswerSaveFileDialog(folder + "message1.pdf", folder + "message2.pdf");
+                Click(dir, "rbnBtnCreatePdf");
+                Tree(dir).SelectedNode = Domain<UvgInstitution>(dir);
+                GuiDriver.AnswerSaveFileDialog(folder + "domain.pdf");
+                Click(dir, "rbnBtnCreatePdf");
+                Tree(dir).SelectedNode = Domain<KtgInstitution>(dir).Nodes[0];
+                GuiDriver.AnswerSaveFileDialog(folder + "institution.pdf");
+                GuiDriver.Field<ToolStripMenuItem>(dir, "toolStripMenuItem_PdfErstellen").PerformClick();
+
+                // ValidatePretty reads the schema text beside the exe, here the test host.
+                string schemaText = Path.Combine(Application.StartupPath, "SalaryDeclaration.txt");
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SalaryDeclaration.txt"), schemaText, true);
+                // An element the schema does not know.
+                int end = File.ReadAllText(request).IndexOf("</Particulars>");
+                File.WriteAllText(request, File.ReadAllText(request).Insert(end, "<Hobby>Chess</Hobby>"));
+                GuiDriver.Answer("ValidatePretty", form =>
+                {
+                    errorText = form.Controls.Find("richTextBox1", true)[0].Text;
+                    form.Close();
+                });
+                Click(dir, "rbnBtnCreatePdf");
+                File.Delete(schemaText);
+            });
+            Assert.All(new[] { "message1", "message2", "domain", "institution" }, name => Assert.StartsWith("%PDF", File.ReadAllText(folder + name + ".pdf")));
+            Assert.Contains("Hobby", errorText);
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
+        public void SettingsTestTheConnectionAndOkSavesThemAndTheTitleFollows()
+        {
+            using (new DistributorStandIn())
+            {
+                SampleProgram.Reset();
+                // The test server is offered in dev mode only.
+                File.WriteAllText(SampleProgram.SettingsFolder + "devmode.cfg", "Flexmode");
+                string pdfFolder = Path.GetTempPath().TrimEnd('/');
+                var results = new System.Collections.Generic.List<string>();
+                Start(dir =>
+                {
+                    Assert.DoesNotContain("TESTSERVER", dir.Text);
+                    GuiDriver.Answer("SettingsUi", form =>
+                    {
+                        ((CheckBox)form.Controls.Find("checkboxTestUrl", true)[0]).Checked = true;
+                        AnswerMessageBox(results);
+                        Click(form, "RbnBtnInstallCheck");
+                        AnswerMessageBox(results);
+                        Click(form, "RbnBtnConnectionTest");
+                        ((CheckBox)form.Controls.Find("checkboxProxyServer", true)[0]).Checked = true;
+                        form.Controls.Find("textboxProxyHostPort", true)[0].Text = "proxy.lindenhof.ch:8080";
+                        GuiDriver.Answer("DialogForm", dialog =>
+                        {
+                            var folders = GuiDriver.Field<FolderBrowserDialog>(dialog, "owner");
+                            folders.SelectedPath = pdfFolder;
+                            GuiDriver.Field<Button>(folders, "okButton").PerformClick();
+                        });
+                        ((Button)form.Controls.Find("btChoosePdfPath", true)[0]).PerformClick();
+                        Click(form, "RbnBtnOk");
+                    });
+                    Click(dir, "rbnBtnSettings");
+                    Assert.EndsWith(" - TESTSERVER", dir.Text);
+                });
+                Assert.Equal(2, results.Count);
+                Assert.All(results, text => Assert.DoesNotContain("Fehler", text));
+                string[] cfg = File.ReadAllLines(SampleProgram.SettingsFolder + "elm.cfg");
+                Assert.Equal(new[] { "1", "proxy.lindenhof.ch:8080" }, cfg.Skip(ElmCfg.ProxyServer - 1).Take(2));
+                Assert.Equal("1", cfg[ElmCfg.TestServer - 1]);
+                Assert.Equal(pdfFolder, cfg[ElmCfg.ReportPath - 1]);
+            }
+        }
+
+        /// <summary>
+        /// Saves a yearly message of the sample company (AHV when no domains are given) and takes
+        /// it through as many of send, status and release as the count says, without the window.
+        /// </summary>
+        private static IMessageInfos Saved(int steps, Action<FilterData> domains = null)
+        {
+            Program.ELMMain.WithGui = true;
+            string id = SampleProgram.SaveYearlyMessage(domains ?? (f => f.Do_AHV = true)).RequestID;
+            // Without the window the transmitter logs what it would show.
+            Program.ELMMain.WithGui = false;
+            Func<IMessageInfos> read = () => Program.ELMMain.Admin.ReadArchivedMessages().Single(m => m.RequestID == id);
+            if (steps > 0)
+            {
+                Program.ELMMain.Admin.SendMessage(read());
+            }
+            if (steps > 1)
+            {
+                Program.ELMMain.Admin.RequestMessageStatus(read());
+            }
+            if (steps > 2)
+            {
+                read().Domains.ToList().ForEach(domain => DistributorStandIn.Release(domain.Institutions.First().Completion));
+            }
+            return read();
+        }
+
+        /// <summary>
+        /// Starts the program on the saved files as GuiDriver.Run does and answers No when it asks
+        /// to install the certificates.
+        /// </summary>
+        private static void Start(Action<ELMDir> steps)
+        {
+            if (!new CertificatesHandler().CheckCertificateInstallation())
+            {
+                GuiDriver.AnswerMessageBox(DialogResult.No);
+            }
+            Assert.Equal(0, GuiDriver.Run(steps, false));
+        }
+
+        /// <summary>Closes the next message box with OK and keeps its text.</summary>
+        private static void AnswerMessageBox(System.Collections.Generic.List<string> texts)
+        {
+            GuiDriver.Answer("MessageBoxForm", form =>
+            {
+                texts.Add(GuiDriver.Field<string>(form, "msgbox_text"));
+                form.Close();
+            });
+        }
+
+        private static TreeView Tree(ELMDir dir) => GuiDriver.Field<TreeView>(dir, "messagesTree");
+
+        private static IMessageInfos Message(TreeNode node) => (IMessageInfos)node.Tag;
+
+        /// <summary>The node of the first message's domain whose institutions are of type T.</summary>
+        private static TreeNode Domain<T>(ELMDir dir) => Tree(dir).Nodes[0].Nodes.Cast<TreeNode>().Single(node => ((Domain)node.Tag).Institutions.First() is T);
+
+        private static void Click(Form form, string button) => GuiDriver.Field<RibbonButton>(form, button).PerformClick();
+    }
+}
