@@ -3,6 +3,7 @@ using ELMStart.Model.Messages.Institutions;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Xml.Schema;
 
 namespace ELMStart
@@ -18,12 +19,11 @@ namespace ELMStart
         {
             var files = Directory.GetFiles(Program.ELMMain.Transm.RequestXmlPath, "*.xml", System.IO.SearchOption.TopDirectoryOnly);
 
-            // Cleanup runs on the file list taken before it, so files it removes may still be read
-            // below.
             var cleanUp = new CleanTheMess(files);
             cleanUp.Cleanup();
 
-            foreach (string file in files)
+            // The files of other companies that the cleanup removed are not read.
+            foreach (string file in files.Where(File.Exists))
             {
                 var deserializer = new MessageDeserializer(file);
                 IMessageInfos messageInfo = null;

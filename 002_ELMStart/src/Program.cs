@@ -80,7 +80,14 @@ namespace ELMStart
 		private static bool ParseCommandline(string[] arguments)
 		{
 			// With arguments present, -AppLang, -AppVersion, -Year and -WithGui are all required.
-			if (arguments.Length == 0) { return true; } // no command line arguments are fine for using GUI
+			// no command line arguments are fine for using GUI, which then works on the current year
+			if (arguments.Length == 0)
+			{
+				ELMMain.Year = DateTime.Today.Year;
+				ELMMain.YearStart = new DateTime(ELMMain.Year, 1, 1);
+				ELMMain.YearEnd = new DateTime(ELMMain.Year, 12, 31);
+				return true;
+			}
 
 			if (ReadParameter(arguments, "-AppLang", out var appLang))
 			{

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -14,6 +15,7 @@ namespace ELMStart.Tests
     /// </summary>
     internal static class GuiDriver
     {
+        private static readonly List<Timer> answers = new List<Timer>();
         private static Exception answerError;
 
         /// <summary>
@@ -57,7 +59,10 @@ namespace ELMStart.Tests
             Application.Idle += idle;
             int code = SampleProgram.Main(args);
             Application.Idle -= idle;
-            error = error ?? answerError;
+            // Windows that never came are not answered in a later run.
+            answers.ForEach(timer => timer.Dispose());
+            answers.Clear();
+            error = answerError ?? error;
             if (error != null)
             {
                 throw new Exception("GUI step failed", error);
@@ -80,6 +85,7 @@ namespace ELMStart.Tests
                 {
                     timer.Stop();
                     timer.Dispose();
+                    answers.Remove(timer);
                     try
                     {
                         answer(form);
@@ -92,6 +98,7 @@ namespace ELMStart.Tests
                     }
                 }
             };
+            answers.Add(timer);
             timer.Start();
         }
 
@@ -111,6 +118,13 @@ namespace ELMStart.Tests
                 Field<ComboBox>(dialog, "fileNameComboBox").Text = path;
                 Field<Button>(dialog, "openSaveButton").PerformClick();
             });
+        }
+
+        /// <summary>Clicks a cell of the grid as the user does: the grid raises CellClick.</summary>
+        public static void ClickCell(DataGridView grid, string column, int row)
+        {
+            typeof(DataGridView).GetMethod("OnCellClick", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(grid, new object[] { new DataGridViewCellEventArgs(grid.Columns[column].Index, row) });
         }
 
         /// <summary>A private field of a window (its controls and buttons), searched up its base types.</summary>

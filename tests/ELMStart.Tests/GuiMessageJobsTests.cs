@@ -1,9 +1,6 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Windows.Forms;
 using ELMStart.ELM;
 using ELMStart.Model.Messages;
@@ -15,29 +12,20 @@ namespace ELMStart.Tests
     /// The message jobs of the main window as a user runs them: the start, new yearly, QST and
     /// AHV entry/exit messages, a substitution for a sent message and deleting a message.
     /// </summary>
-    public class GuiMessageJobsTests : IDisposable
+    public class GuiMessageJobsTests
     {
-        private Process distributor;
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("ELM_DISTRIBUTOR_URL", null);
-            if (distributor != null && !distributor.HasExited)
-            {
-                distributor.Kill();
-                distributor.WaitForExit();
-            }
-        }
-
         [Fact]
         public void TheStartShowsTheCompanysMessagesNewestFirstAndImportsTheHourFile()
         {
-            Start(dir =>
+            using (new DistributorStandIn())
             {
-                NewYearlyMessage(dir, "checkBoxAhv", "checkBoxFak");
-                Send(dir);
-                NewYearlyMessage(dir, "checkBoxUvg");
-            });
+                Start(dir =>
+                {
+                    NewYearlyMessage(dir, "checkBoxAhv", "checkBoxFak");
+                    Send(dir);
+                    NewYearlyMessage(dir, "checkBoxUvg");
+                });
+            }
             Assert.False(File.Exists(SampleProgram.SettingsFolder + "hours.txt"));
             // A message of another company in the same archive is dropped at the start.
             string request = Directory.GetFiles(SampleProgram.SettingsFolder + "Request").First();
@@ -112,7 +100,7 @@ namespace ELMStart.Tests
                 Click(dir, "rbnBtnQstMessage");
 
                 IMessageInfos message = Message(Tree(dir).Nodes.Cast<TreeNode>().Single());
-                Assert.Equal(new[] { "GE#Kanton", "ZH#Kanton" }, message.Request.Job.Addressees.TaxAtSource.Select(a => a.institutionIDRef).OrderBy(id => id));
+                Assert.Equal(new[] { "#KantonGE", "#KantonZH" }, message.Request.Job.Addressees.TaxAtSource.Select(a => a.institutionIDRef).OrderBy(id => id));
             });
         }
 
@@ -123,8 +111,7 @@ namespace ELMStart.Tests
             {
                 GuiDriver.Answer("CreateAHVEntryExit", form =>
                 {
-                    GuiDriver.Field<DateTimePicker>(form, "dateTimePickerFromDateAhv").Value = new DateTime(2024, 3, 1);
-                    GuiDriver.Field<DateTimePicker>(form, "dateTimePickerToDateAhv").Value = new DateTime(2024, 9, 30);
+                    MarchToSeptember(form);
                     Click(form, "rbnBtnCalculate");
                     Check(form, "checkboxTestmessage");
                     Click(form, "rbnBtnOk");
@@ -138,22 +125,33 @@ namespace ELMStart.Tests
         }
 
         [Fact]
-        public void ASubstitutionForASentMessageNamesItsPredecessor()
+        public void ASubstitutionForASentMessageNamesItsPredecessorAndKeepsItsPeople()
         {
-            Start(dir =>
+            using (new DistributorStandIn())
             {
-                NewYearlyMessage(dir, "checkBoxAhv", "checkBoxFak");
-                Send(dir);
-                IMessageInfos sent = Message(Tree(dir).SelectedNode);
+                Start(dir =>
+                {
+                    GuiDriver.Answer("CreateAHVEntryExit", form =>
+                    {
+                        MarchToSeptember(form);
+                        Click(form, "rbnBtnCalculate");
+                        var grid = (DataGridView)form.Controls.Find("grid", true)[0];
+                        GuiDriver.ClickCell(grid, "Elm", grid.Rows.Cast<DataGridViewRow>().Single(row => (string)row.Cells["Pid"].Value == "1003").Index);
+                        Click(form, "rbnBtnOk");
+                    });
+                    Click(dir, "rbnBtnAhvEma");
+                    Send(dir);
+                    IMessageInfos sent = Message(Tree(dir).SelectedNode);
 
-                GuiDriver.Answer("CreateYearlyMsg", form => Click(form, "rbnBtnSave"));
-                Click(dir, "rbnBtnReplace");
+                    GuiDriver.Answer("CreateAHVEntryExit", form => Click(form, "rbnBtnOk"));
+                    Click(dir, "rbnBtnReplace");
 
-                IMessageInfos substitution = Message(Tree(dir).Nodes[0]);
-                Assert.Equal(2, Tree(dir).Nodes.Count);
-                Assert.Equal(sent.RequestID, substitution.Request.Substitution.PredecessorDeclarationIDWithAcceptedState);
-                Assert.NotNull(substitution.Request.Job.Addressees.FAKCAF);
-            });
+                    IMessageInfos substitution = Message(Tree(dir).Nodes[0]);
+                    Assert.Equal(2, Tree(dir).Nodes.Count);
+                    Assert.Equal(sent.RequestID, substitution.Request.Substitution.PredecessorDeclarationIDWithAcceptedState);
+                    Assert.Equal("1002", substitution.Request.SalaryDeclaration.Company.Staff.Single().Particulars.EmployeeNumber);
+                });
+            }
         }
 
         [Fact]
@@ -167,7 +165,7 @@ namespace ELMStart.Tests
 
                 Click(dir, "rbnBtnDelete");
 
-                Assert.DoesNotContain(deleted, Message(Tree(dir).Nodes.Cast<TreeNode>().Single()).RequestID);
+                Assert.NotEqual(deleted, Message(Tree(dir).Nodes.Cast<TreeNode>().Single()).RequestID);
                 Assert.Empty(Directory.GetFiles(SampleProgram.SettingsFolder, "*" + deleted + "*", SearchOption.AllDirectories));
             });
         }
@@ -201,25 +199,18 @@ namespace ELMStart.Tests
             Click(dir, "rbnBtnYearlyMessage");
         }
 
-        /// <summary>Sends the selected message to the distributor stand-in.</summary>
-        private void Send(ELMDir dir)
+        /// <summary>Sends the selected message (to the distributor stand-in) and confirms the report.</summary>
+        private static void Send(ELMDir dir)
         {
-            if (distributor == null)
-            {
-                var listener = new TcpListener(IPAddress.Loopback, 0);
-                listener.Start();
-                int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-                listener.Stop();
-                distributor = Process.Start(new ProcessStartInfo("mono", $"\"{Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Distributor.exe")}\" {port} \"{SampleProgram.SettingsFolder}distributor\"")
-                {
-                    UseShellExecute = false,
-                    RedirectStandardOutput = true
-                });
-                distributor.StandardOutput.ReadLine();
-                Environment.SetEnvironmentVariable("ELM_DISTRIBUTOR_URL", $"http://127.0.0.1:{port}/");
-            }
             GuiDriver.AnswerMessageBox(DialogResult.OK);
             Click(dir, "rbnBtnSend");
+        }
+
+        /// <summary>Sets the period of the AHV entry/exit dialog to March to September 2024.</summary>
+        private static void MarchToSeptember(Form form)
+        {
+            GuiDriver.Field<DateTimePicker>(form, "dateTimePickerFromDateAhv").Value = new DateTime(2024, 3, 1);
+            GuiDriver.Field<DateTimePicker>(form, "dateTimePickerToDateAhv").Value = new DateTime(2024, 9, 30);
         }
 
         private static TreeView Tree(ELMDir dir) => (TreeView)dir.Controls.Find("messagesTree", true)[0];

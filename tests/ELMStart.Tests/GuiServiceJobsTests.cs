@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using ELMStart.ELM;
 using ELMStart.Model.Messages;
 using ELMStart.Model.Messages.Institutions;
+using ELMStart.Properties;
 using Xunit;
 
 namespace ELMStart.Tests
@@ -157,7 +158,7 @@ namespace ELMStart.Tests
         {
             using (new DistributorStandIn())
             {
-                SampleProgram.Reset();
+                SampleProgram.Start();
                 // The test server is offered in dev mode only.
                 File.WriteAllText(SampleProgram.SettingsFolder + "devmode.cfg", "Flexmode");
                 string pdfFolder = Path.GetTempPath().TrimEnd('/');
@@ -186,13 +187,29 @@ namespace ELMStart.Tests
                     Click(dir, "rbnBtnSettings");
                     Assert.EndsWith(" - TESTSERVER", dir.Text);
                 });
-                Assert.Equal(2, results.Count);
-                Assert.All(results, text => Assert.DoesNotContain("Fehler", text));
+                Assert.Equal(new[] { MessageTexts.ResultCheckInterop + ":\n" + MessageTexts.TimeDifferenceOk + "\n", MessageTexts.TimeDifferenceOk + "\n" }, results);
                 string[] cfg = File.ReadAllLines(SampleProgram.SettingsFolder + "elm.cfg");
                 Assert.Equal(new[] { "1", "proxy.lindenhof.ch:8080" }, cfg.Skip(ElmCfg.ProxyServer - 1).Take(2));
                 Assert.Equal("1", cfg[ElmCfg.TestServer - 1]);
                 Assert.Equal(pdfFolder, cfg[ElmCfg.ReportPath - 1]);
             }
+        }
+
+        [Fact]
+        public void HelpOpensTheGermanHelpPageAndCloseKeepsTheWindowPlaceForTheNextStart()
+        {
+            SampleProgram.Start();
+            Func<bool> opened = GuiDriver.ExpectBrowser("https://onlinehelp.example/start/de-ch/default.htm#cshid=703");
+            Start(dir =>
+            {
+                Click(dir, "rbnBtnHelp");
+                dir.SetBounds(30, 40, 700, 500);
+                Click(dir, "rbnBtnClose");
+                Assert.True(dir.IsDisposed);
+            });
+            Assert.True(opened());
+            Assert.Equal("0,30,40,700,500", File.ReadAllLines(SampleProgram.SettingsFolder + "elm.cfg")[ElmCfg.ELMFilter_WinPos - 1]);
+            Start(dir => Assert.Equal(new System.Drawing.Rectangle(30, 40, 700, 500), dir.DesktopBounds));
         }
 
         /// <summary>

@@ -86,7 +86,7 @@ namespace ELMStart.View
             resources.ApplyResources(this.checkboxTestmessage, "checkboxTestmessage");
             this.checkboxTestmessage.Name = "checkboxTestmessage";
             this.checkboxTestmessage.UseVisualStyleBackColor = true;
-            this.checkboxTestmessage.TextChanged += new System.EventHandler(this.DisableSave);
+            this.checkboxTestmessage.CheckedChanged += new System.EventHandler(this.DisableSave);
             // 
             // ribbon1
             // 

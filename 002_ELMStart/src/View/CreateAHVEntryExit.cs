@@ -58,16 +58,17 @@ namespace ELMStart.View
         {
             dateTimePickerFromDateAhv.Value = filter.ValidFrom;
             dateTimePickerToDateAhv.Value = filter.MessageTo;
-            textboxCommentAhvChanges.Text = filterData.CommonNote;
-            checkboxTestmessage.Checked = filterData.CommonIsTest;
+            textboxCommentAhvChanges.Text = filter.CommonNote;
+            checkboxTestmessage.Checked = filter.CommonIsTest;
         }
 
         public void FilterForSubstitution(FilterData filter)
         {
             Cursor.Current = Cursors.WaitCursor;
-            // The given filter replaces the dialog's own, so the grid shows that filter's people.
+            // The dates are set before the given filter replaces the dialog's own: their change
+            // empties the person list of the dialog's filter, not the substituted message's.
+            SetFilterData(filter);
             filterData = filter;
-            SetFilterData(filterData);
             DisableControlsForSubstitution();
 
             // The title is the form's resource caption with the substitution label added.

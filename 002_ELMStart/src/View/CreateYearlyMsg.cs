@@ -522,6 +522,7 @@ namespace ELMStart.View
             this.grid.ColumnHeadersHeightSizeMode = System.Windows.Forms.DataGridViewColumnHeadersHeightSizeMode.AutoSize;
             this.grid.Name = "grid";
             this.grid.ReadOnly = true;
+            this.grid.ContextMenuStrip = this.contextMenuStrip1;
             this.grid.CellClick += new System.Windows.Forms.DataGridViewCellEventHandler(this.Grid_CellClick);
             // 
             // ribbon1

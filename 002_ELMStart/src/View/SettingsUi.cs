@@ -217,7 +217,7 @@ public class SettingsUi : Form
     private void RbnBtnOk_Click(object sender, EventArgs e)
     {
         this.SaveValues();
-        this.Close();
+        this.DialogResult = DialogResult.OK;
     }
 
     private void RbnBtnCancel_Click(object sender, EventArgs e)
@@ -277,9 +277,8 @@ public class SettingsUi : Form
             Program.ELMMain.Cfg.SetValue(21, dlg.SelectedPath);
         }
 
-        // This rereads every control from the configuration, not just the path box, so edits made
-        // since the last save are replaced.
-        this.LoadValues();
+        // Only the path box is reread, so edits made since the last save stay in place.
+        this.textBoxPdfPath.Text = Program.ELMMain.Cfg.GetValue((int)SettingsEnum.PdfSavePath);
     }
 
     protected override void Dispose(bool disposing)
