@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using ELMStart.ELM;
 
 namespace ELMStart.Tests
 {
@@ -162,6 +163,28 @@ namespace ELMStart.Tests
             }
             return () => System.Threading.SpinWait.SpinUntil(() => File.Exists(program + ".opened"), 5000);
         }
+
+        /// <summary>
+        /// Starts the program as Run does, answers No when it asks to install the certificates
+        /// (it asks while they are not installed) and checks the exit code.
+        /// </summary>
+        public static void Start(Action<ELMDir> steps, bool reset = true, string[] args = null)
+        {
+            if (reset)
+            {
+                SampleProgram.Reset();
+            }
+            Program.ELMMain = new ElmMain(null);
+            if (!new CertificatesHandler().CheckCertificateInstallation())
+            {
+                AnswerMessageBox(DialogResult.No);
+            }
+            Xunit.Assert.Equal(0, args == null ? Run(steps, false) : Run(steps, false, args));
+        }
+
+        public static TreeView Tree(ELMDir dir) => Field<TreeView>(dir, "messagesTree");
+
+        public static void Click(Form form, string button) => Field<RibbonButton>(form, button).PerformClick();
 
         /// <summary>Closes the next message box with the given result.</summary>
         public static void AnswerMessageBox(DialogResult result)

@@ -13,7 +13,7 @@ namespace ELMStart.Tests
 {
     /// <summary>
     /// The service jobs of the main window as a user runs them: send, status, release and result
-    /// against the distributor stand-in, PDFs, settings, certificate installation, help and close.
+    /// against the distributor stand-in, PDFs, settings, help and close.
     /// </summary>
     public class GuiServiceJobsTests
     {
@@ -24,15 +24,15 @@ namespace ELMStart.Tests
             {
                 SampleProgram.Start();
                 Saved(0);
-                Start(dir =>
+                GuiDriver.Start(dir =>
                 {
                     GuiDriver.AnswerMessageBox(DialogResult.OK);
-                    Click(dir, "rbnBtnSend");
+                    GuiDriver.Click(dir, "rbnBtnSend");
 
-                    Assert.Equal("progress_1", Tree(dir).Nodes[0].ImageKey);
-                    Assert.Equal(Progress.Sent, Message(Tree(dir).Nodes[0]).Progress);
+                    Assert.Equal("progress_1", GuiDriver.Tree(dir).Nodes[0].ImageKey);
+                    Assert.Equal(Progress.Sent, ((IMessageInfos)GuiDriver.Tree(dir).Nodes[0].Tag).Progress);
                     Assert.True(GuiDriver.Field<RibbonButton>(dir, "rbnBtnGetState").Enabled);
-                });
+                }, false);
             }
         }
 
@@ -43,15 +43,15 @@ namespace ELMStart.Tests
             {
                 SampleProgram.Start();
                 Saved(1);
-                Start(dir =>
+                GuiDriver.Start(dir =>
                 {
                     GuiDriver.AnswerMessageBox(DialogResult.OK);
-                    Click(dir, "rbnBtnGetState");
+                    GuiDriver.Click(dir, "rbnBtnGetState");
 
-                    Assert.Equal("progress_2", Tree(dir).Nodes[0].ImageKey);
-                    Tree(dir).SelectedNode = Tree(dir).Nodes[0].Nodes[0].Nodes[0];
+                    Assert.Equal("progress_2", GuiDriver.Tree(dir).Nodes[0].ImageKey);
+                    GuiDriver.Tree(dir).SelectedNode = GuiDriver.Tree(dir).Nodes[0].Nodes[0].Nodes[0];
                     Assert.True(GuiDriver.Field<RibbonButton>(dir, "rbnBtnCompletion").Enabled);
-                });
+                }, false);
             }
         }
 
@@ -64,12 +64,12 @@ namespace ELMStart.Tests
                 CompletionInfo completion = Saved(2).Domains.Single().Institutions.Single().Completion;
                 string url = $"{completion.URL}&AccessKey={completion.AccessKey}&Password={completion.Password}";
                 Func<bool> opened = GuiDriver.ExpectBrowser(url);
-                Start(dir =>
+                GuiDriver.Start(dir =>
                 {
-                    Tree(dir).SelectedNode = Tree(dir).Nodes[0].Nodes[0].Nodes[0];
+                    GuiDriver.Tree(dir).SelectedNode = GuiDriver.Tree(dir).Nodes[0].Nodes[0].Nodes[0];
                     GuiDriver.AnswerMessageBox(DialogResult.OK);
-                    Click(dir, "rbnBtnCompletion");
-                });
+                    GuiDriver.Click(dir, "rbnBtnCompletion");
+                }, false);
                 Assert.True(opened());
                 // What the browser does with the page.
                 Assert.Contains("released", new WebClient().DownloadString(url));
@@ -89,29 +89,29 @@ namespace ELMStart.Tests
                     f.MessageTo = new DateTime(2024, 9, 30);
                 });
                 Saved(3, f => f.Do_AHV = f.Do_UVG = f.Do_KTG = true);
-                Start(dir =>
+                GuiDriver.Start(dir =>
                 {
-                    Tree(dir).SelectedNode = Domain<AhvYearlyInstitution>(dir).Nodes[0];
+                    GuiDriver.Tree(dir).SelectedNode = Domain<AhvYearlyInstitution>(dir).Nodes[0];
                     GuiDriver.AnswerMessageBox(DialogResult.OK);
-                    Click(dir, "rbnBtnGetResult");
+                    GuiDriver.Click(dir, "rbnBtnGetResult");
                     Assert.Equal("progress_full", Domain<AhvYearlyInstitution>(dir).ImageKey);
                     Assert.Equal("progress_2", Domain<UvgInstitution>(dir).ImageKey);
 
-                    Tree(dir).SelectedNode = Domain<UvgInstitution>(dir);
-                    Click(dir, "rbnBtnGetResult");
+                    GuiDriver.Tree(dir).SelectedNode = Domain<UvgInstitution>(dir);
+                    GuiDriver.Click(dir, "rbnBtnGetResult");
                     Assert.Equal("progress_full", Domain<UvgInstitution>(dir).ImageKey);
                     Assert.Equal("progress_2", Domain<KtgInstitution>(dir).ImageKey);
 
                     // Per message for the AHV entry/exit message, whose PDF waits for all results.
-                    Tree(dir).SelectedNode = Tree(dir).Nodes[1];
-                    Click(dir, "rbnBtnGetResult");
-                    Assert.Equal("progress_full", Tree(dir).Nodes[1].ImageKey);
+                    GuiDriver.Tree(dir).SelectedNode = GuiDriver.Tree(dir).Nodes[1];
+                    GuiDriver.Click(dir, "rbnBtnGetResult");
+                    Assert.Equal("progress_full", GuiDriver.Tree(dir).Nodes[1].ImageKey);
 
                     // The grid shows the quittance of the selected institution.
-                    Tree(dir).SelectedNode = Domain<AhvYearlyInstitution>(dir).Nodes[0];
+                    GuiDriver.Tree(dir).SelectedNode = Domain<AhvYearlyInstitution>(dir).Nodes[0];
                     var grid = GuiDriver.Field<DataGridView>(dir, "messagesGrid");
                     Assert.Contains(grid.Rows.Cast<DataGridViewRow>(), row => $"{row.Cells["message"].Value}".Contains("AHV/AVS incomes"));
-                });
+                }, false);
             }
         }
 
@@ -123,14 +123,14 @@ namespace ELMStart.Tests
             SampleProgram.Start();
             string request = Saved(0, f => f.Do_UVG = f.Do_KTG = true).Filename;
             string errorText = null;
-            Start(dir =>
+            GuiDriver.Start(dir =>
             {
                 GuiDriver.AnswerSaveFileDialog(folder + "message1.pdf", folder + "message2.pdf");
-                Click(dir, "rbnBtnCreatePdf");
-                Tree(dir).SelectedNode = Domain<UvgInstitution>(dir);
+                GuiDriver.Click(dir, "rbnBtnCreatePdf");
+                GuiDriver.Tree(dir).SelectedNode = Domain<UvgInstitution>(dir);
                 GuiDriver.AnswerSaveFileDialog(folder + "domain.pdf");
-                Click(dir, "rbnBtnCreatePdf");
-                Tree(dir).SelectedNode = Domain<KtgInstitution>(dir).Nodes[0];
+                GuiDriver.Click(dir, "rbnBtnCreatePdf");
+                GuiDriver.Tree(dir).SelectedNode = Domain<KtgInstitution>(dir).Nodes[0];
                 GuiDriver.AnswerSaveFileDialog(folder + "institution.pdf");
                 GuiDriver.Field<ToolStripMenuItem>(dir, "toolStripMenuItem_PdfErstellen").PerformClick();
 
@@ -145,9 +145,9 @@ namespace ELMStart.Tests
                     errorText = form.Controls.Find("richTextBox1", true)[0].Text;
                     form.Close();
                 });
-                Click(dir, "rbnBtnCreatePdf");
+                GuiDriver.Click(dir, "rbnBtnCreatePdf");
                 File.Delete(schemaText);
-            });
+            }, false);
             Assert.All(new[] { "message1", "message2", "domain", "institution" }, name => Assert.StartsWith("%PDF", File.ReadAllText(folder + name + ".pdf")));
             Assert.Contains("Hobby", errorText);
             Directory.Delete(folder, true);
@@ -163,16 +163,16 @@ namespace ELMStart.Tests
                 File.WriteAllText(SampleProgram.SettingsFolder + "devmode.cfg", "Flexmode");
                 string pdfFolder = Path.GetTempPath().TrimEnd('/');
                 var results = new System.Collections.Generic.List<string>();
-                Start(dir =>
+                GuiDriver.Start(dir =>
                 {
                     Assert.DoesNotContain("TESTSERVER", dir.Text);
                     GuiDriver.Answer("SettingsUi", form =>
                     {
                         ((CheckBox)form.Controls.Find("checkboxTestUrl", true)[0]).Checked = true;
                         AnswerMessageBox(results);
-                        Click(form, "RbnBtnInstallCheck");
+                        GuiDriver.Click(form, "RbnBtnInstallCheck");
                         AnswerMessageBox(results);
-                        Click(form, "RbnBtnConnectionTest");
+                        GuiDriver.Click(form, "RbnBtnConnectionTest");
                         ((CheckBox)form.Controls.Find("checkboxProxyServer", true)[0]).Checked = true;
                         form.Controls.Find("textboxProxyHostPort", true)[0].Text = "proxy.lindenhof.ch:8080";
                         GuiDriver.Answer("DialogForm", dialog =>
@@ -182,11 +182,11 @@ namespace ELMStart.Tests
                             GuiDriver.Field<Button>(folders, "okButton").PerformClick();
                         });
                         ((Button)form.Controls.Find("btChoosePdfPath", true)[0]).PerformClick();
-                        Click(form, "RbnBtnOk");
+                        GuiDriver.Click(form, "RbnBtnOk");
                     });
-                    Click(dir, "rbnBtnSettings");
+                    GuiDriver.Click(dir, "rbnBtnSettings");
                     Assert.EndsWith(" - TESTSERVER", dir.Text);
-                });
+                }, false);
                 Assert.Equal(new[] { MessageTexts.ResultCheckInterop + ":\n" + MessageTexts.TimeDifferenceOk + "\n", MessageTexts.TimeDifferenceOk + "\n" }, results);
                 string[] cfg = File.ReadAllLines(SampleProgram.SettingsFolder + "elm.cfg");
                 Assert.Equal(new[] { "1", "proxy.lindenhof.ch:8080" }, cfg.Skip(ElmCfg.ProxyServer - 1).Take(2));
@@ -198,18 +198,17 @@ namespace ELMStart.Tests
         [Fact]
         public void HelpOpensTheGermanHelpPageAndCloseKeepsTheWindowPlaceForTheNextStart()
         {
-            SampleProgram.Start();
             Func<bool> opened = GuiDriver.ExpectBrowser("https://onlinehelp.example/start/de-ch/default.htm#cshid=703");
-            Start(dir =>
+            GuiDriver.Start(dir =>
             {
-                Click(dir, "rbnBtnHelp");
+                GuiDriver.Click(dir, "rbnBtnHelp");
                 dir.SetBounds(30, 40, 700, 500);
-                Click(dir, "rbnBtnClose");
+                GuiDriver.Click(dir, "rbnBtnClose");
                 Assert.True(dir.IsDisposed);
             });
             Assert.True(opened());
             Assert.Equal("0,30,40,700,500", File.ReadAllLines(SampleProgram.SettingsFolder + "elm.cfg")[ElmCfg.ELMFilter_WinPos - 1]);
-            Start(dir => Assert.Equal(new System.Drawing.Rectangle(30, 40, 700, 500), dir.DesktopBounds));
+            GuiDriver.Start(dir => Assert.Equal(new System.Drawing.Rectangle(30, 40, 700, 500), dir.DesktopBounds), false);
         }
 
         /// <summary>
@@ -238,19 +237,6 @@ namespace ELMStart.Tests
             return read();
         }
 
-        /// <summary>
-        /// Starts the program on the saved files as GuiDriver.Run does and answers No when it asks
-        /// to install the certificates.
-        /// </summary>
-        private static void Start(Action<ELMDir> steps)
-        {
-            if (!new CertificatesHandler().CheckCertificateInstallation())
-            {
-                GuiDriver.AnswerMessageBox(DialogResult.No);
-            }
-            Assert.Equal(0, GuiDriver.Run(steps, false));
-        }
-
         /// <summary>Closes the next message box with OK and keeps its text.</summary>
         private static void AnswerMessageBox(System.Collections.Generic.List<string> texts)
         {
@@ -261,13 +247,7 @@ namespace ELMStart.Tests
             });
         }
 
-        private static TreeView Tree(ELMDir dir) => GuiDriver.Field<TreeView>(dir, "messagesTree");
-
-        private static IMessageInfos Message(TreeNode node) => (IMessageInfos)node.Tag;
-
         /// <summary>The node of the first message's domain whose institutions are of type T.</summary>
-        private static TreeNode Domain<T>(ELMDir dir) => Tree(dir).Nodes[0].Nodes.Cast<TreeNode>().Single(node => ((Domain)node.Tag).Institutions.First() is T);
-
-        private static void Click(Form form, string button) => GuiDriver.Field<RibbonButton>(form, button).PerformClick();
+        private static TreeNode Domain<T>(ELMDir dir) => GuiDriver.Tree(dir).Nodes[0].Nodes.Cast<TreeNode>().Single(node => ((Domain)node.Tag).Institutions.First() is T);
     }
 }
