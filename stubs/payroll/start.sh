@@ -10,7 +10,7 @@ port=${PORT:-8080}
 dotnet build "$top/stubs/Distributor" -v q -nologo >/dev/null
 bin="$top/002_ELMStart/bin/Debug/net48"
 settings=/usr/share/Sage/Transmitter
-mkdir -p "$settings"
+mkdir -p "$settings" "$HOME/Desktop"
 cp "$top/stubs/payroll/Payroll.xml" "$settings/"
 printf '1100\n\n' > "$settings/hours.txt"
 [ -f "$bin/Cert/Distributor.crt" ] || "$top/stubs/payroll/make-certs.sh" "$bin/Cert"
