@@ -168,7 +168,7 @@ namespace ELMStart.ELM
         {
             IInstitution item = institution;
             string key = item is QstInstitution qst ? "#" + qst.Canton.ToString() : item.InstitutionID;
-            string jobKey = ReadJobKey(request.RequestContext.RequestID);
+            string jobKey = MessageDeserializer.ReadJobKey(request.RequestContext.RequestID);
 
             request.RequestContext.RequestID = ElmUtils.GetRandomRequestID();
             var call = new GetResultFromDeclareSalaryRequest { RequestContext = request.RequestContext, JobKey = jobKey, InstitutionIDRef = item.InstitutionID };
@@ -250,17 +250,6 @@ namespace ELMStart.ELM
             string path = Path.Combine(this.appDataPath, name) + Path.DirectorySeparatorChar;
             Directory.CreateDirectory(path);
             return path;
-        }
-
-        private string ReadJobKey(string requestId)
-        {
-            foreach (string file in Directory.GetFiles(this.ResponseXmlPath, "*" + requestId + "_1.xml"))
-            {
-                var reply = new XmlDocument();
-                reply.Load(file);
-                return reply.GetElementsByTagName("JobKey")[0]?.InnerText;
-            }
-            return null;
         }
 
         private static CheckInteroperabilityRequest NewCheck(string monitoringId)

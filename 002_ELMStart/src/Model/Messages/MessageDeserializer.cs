@@ -846,7 +846,7 @@ namespace ELMStart.Model.Messages
         /// Reads the job key from the first file matching "*&lt;requestID&gt;_1.xml". Returns null
         /// if there is no such file or the file has no JobKey element.
         /// </summary>
-        private string ReadJobKey(string requestID)
+        internal static string ReadJobKey(string requestID)
         {
             var jobResponseFiles = Directory.GetFiles(Program.ELMMain.Transm.ResponseXmlPath, "*" + requestID + "_1.xml");
             if (jobResponseFiles.Count() == 0)
