@@ -15,7 +15,7 @@ namespace ELMStart.Tests
     /// </summary>
     public class CommandLineTests
     {
-        private static readonly string Exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ELMStart.exe");
+        internal static readonly string Exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ELMStart.exe");
         private static readonly string CertFolder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Cert");
 
         public CommandLineTests()
@@ -64,12 +64,12 @@ namespace ELMStart.Tests
             Assert.Contains("Error installing certificates for user", File.ReadAllText(Path.GetTempPath() + "Transmitter.log"));
         }
 
-        private static void MakeCerts([CallerFilePath] string source = "")
+        internal static void MakeCerts([CallerFilePath] string source = "")
         {
             Assert.Equal(0, Run("bash", $"\"{Path.Combine(Path.GetDirectoryName(source), "../../stubs/payroll/make-certs.sh")}\" \"{CertFolder}\""));
         }
 
-        private static int Run(string program, string arguments)
+        internal static int Run(string program, string arguments)
         {
             using (var process = Process.Start(new ProcessStartInfo(program, arguments) { UseShellExecute = false }))
             {

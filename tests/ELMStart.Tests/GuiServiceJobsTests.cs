@@ -23,7 +23,11 @@ namespace ELMStart.Tests
             using (new DistributorStandIn())
             {
                 SampleProgram.Start();
-                Saved(0);
+                // As InstallCertificatesUi: ELMStart.exe installs them in its own process, then the settings are reloaded.
+                CommandLineTests.MakeCerts();
+                Assert.Equal(0, CommandLineTests.Run("mono", $"\"{CommandLineTests.Exe}\" -InstallCerts=user"));
+                Program.ELMMain.Cfg.ReloadSettingsFromFile();
+                Assert.Contains("<Signature", File.ReadAllText(Saved(0).Filename));
                 GuiDriver.Start(dir =>
                 {
                     GuiDriver.AnswerMessageBox(DialogResult.OK);

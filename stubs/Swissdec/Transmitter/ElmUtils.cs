@@ -78,13 +78,17 @@ namespace Swissdec.Elm.Transmitter
                 length = length * 256 + raw[start + 2 + i];
             }
             byte[] hash = HashAlgorithm.Create(certificate.SignatureAlgorithm.FriendlyName.Replace("RSA", string.Empty)).ComputeHash(raw, start, 2 + count + length);
-            var key = new RSACryptoServiceProvider(new CspParameters
+            var container = new CspParameters
             {
                 KeyContainerName = BitConverter.ToString(hash).Replace("-", string.Empty),
                 Flags = storeLocation == StoreLocation.LocalMachine ? CspProviderFlags.UseMachineKeyStore : CspProviderFlags.NoFlags
-            });
-            key.PersistKeyInCsp = true;
+            };
+            // Mono stores a key only into a container that holds none: an earlier install's key is removed first.
+            new RSACryptoServiceProvider(container) { PersistKeyInCsp = false }.Clear();
+            // Persisting stores the provider's key as it is then: the certificate's key is imported before.
+            var key = new RSACryptoServiceProvider(container);
             key.ImportParameters(((RSA)certificate.PrivateKey).ExportParameters(true));
+            key.PersistKeyInCsp = true;
         }
 
         private static X509Certificate2 AddToStore(StoreName storeName, StoreLocation storeLocation, X509Certificate2 certificate)
