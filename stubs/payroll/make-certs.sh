@@ -16,8 +16,14 @@ mkdir -p "$out"
 tmp=$(mktemp -d)
 openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -keyout "$tmp/ca.key" -out "$out/$cacrt" \
     -subj "/CN=Test CA/OU=$ca_ou/O=Swissdec/C=CH" >/dev/null 2>&1
+# Mono hands a key on to its store's certificates with D and the prime parts padded to full length,
+# which its TLS library refuses where one of them has a leading zero byte: such a key is made anew.
+full_length() { # key
+    openssl rsa -in "$1" -traditional -outform DER 2>/dev/null | openssl asn1parse -inform DER |
+        awk '/INTEGER/ { n++; sub(/.* l= */, ""); if (n > 3 && $1 < (n == 4 ? 256 : 128)) short = 1 } END { exit short }'
+}
 sign() { # name subject
-    openssl req -newkey rsa:2048 -nodes -keyout "$tmp/$1.key" -out "$tmp/$1.csr" -subj "$2" >/dev/null 2>&1
+    while openssl req -newkey rsa:2048 -nodes -keyout "$tmp/$1.key" -out "$tmp/$1.csr" -subj "$2" >/dev/null 2>&1 && ! full_length "$tmp/$1.key"; do :; done
     openssl x509 -req -in "$tmp/$1.csr" -CA "$out/$cacrt" -CAkey "$tmp/ca.key" -CAcreateserial -CAserial "$tmp/ca.srl" -days 3650 -out "$tmp/$1.crt" >/dev/null 2>&1
 }
 sign distributor "/CN=Distributor/O=Swissdec/C=CH"
