@@ -135,7 +135,7 @@ namespace ELMStart
 		{
 			string result = string.Empty;
 
-			SaveFileDialog saveFileDialog = new SaveFileDialog
+			using SaveFileDialog saveFileDialog = new SaveFileDialog
 			{
 				InitialDirectory = Program.ELMMain.Cfg.GetValue((int)Core.EnumELMConfigValues.ReportPath),
 				FileName = suggestedFileName,
@@ -143,7 +143,8 @@ namespace ELMStart
 			};
 
 			// The owner form is TopMost so the dialog appears in front of other windows.
-			if (saveFileDialog.ShowDialog(new Form { TopMost = true, TopLevel = true }) == DialogResult.OK)
+			using Form owner = new Form { TopMost = true, TopLevel = true };
+			if (saveFileDialog.ShowDialog(owner) == DialogResult.OK)
 			{
 				FileInfo myFileInfo = new FileInfo(saveFileDialog.FileName);
 				UpdateReportPath(myFileInfo);
@@ -348,9 +349,9 @@ namespace ELMStart
 			catch (Exception ex)
 			{
 				MessageBox.Show(ex.Message, "TAX - GenerateAsPdf", MessageBoxButtons.OK, MessageBoxIcon.Error);
+				return false;
 			}
-			// The result is true whenever the dialog was not cancelled, even if an exception was
-			// reported above.
+			// The result is true when the dialog was not cancelled and no exception was reported.
 			return true;
 		}
 		

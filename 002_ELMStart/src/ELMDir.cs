@@ -128,19 +128,19 @@ namespace ELMStart
         {
             if (filter.Do_QST)
             {
-                var substitutionMessage = new CreateQstMsg();
+                using var substitutionMessage = new CreateQstMsg();
                 substitutionMessage.FilterForSubstitution(filter);
                 return substitutionMessage.ShowDialog();
             }
             else if (filter.Do_AHV_EMA)
             {
-                var substitutionMessage = new CreateAHVEntryExit();
+                using var substitutionMessage = new CreateAHVEntryExit();
                 substitutionMessage.FilterForSubstitution(filter);
                 return substitutionMessage.ShowDialog();
             }
             else
             {
-                var substitutionMessage = new CreateYearlyMsg();
+                using var substitutionMessage = new CreateYearlyMsg();
                 substitutionMessage.FilterForSubstitution(filter);
                 return substitutionMessage.ShowDialog();
             }
@@ -323,6 +323,8 @@ namespace ELMStart
                     var isChangeMessage = messageInfos.GetType() == typeof(AhvChangeMessage);
                     if (isChangeMessage)
                     {
+                        // The PDF of a change message is made per domain or institution.
+                        this.EnableCreatePdfFunction(enable:false);
                         foreach (var messageDomain in messageInfos.Domains)
                         {
                             if(messageDomain.HasResultsPending)
@@ -356,7 +358,7 @@ namespace ELMStart
                         this.EnableSubstitutionMessageFunction(enable:messageInfos.Progress != Progress.Result && messageInfos.Progress != Progress.Created);
                         this.EnableStatusFunction(enable:true);
                         this.EnableCompletionFunction(enable:false);
-                        this.EnableResultFunction(enable:false);
+                        this.EnableResultFunction(isChangeMessage && messageInfos.Domains.Any(messageDomain => messageDomain.HasResultsPending));
                     }
                     else
                     {
@@ -481,13 +483,15 @@ namespace ELMStart
 
         /// <summary>
         /// A right click moves the selection to the node under the pointer so the context menu acts
-        /// on that node. Clicking empty space yields null and clears the selection.
+        /// on that node. Clicking empty space yields null, clears the selection and turns the node
+        /// actions off.
         /// </summary>
         private void MessagesTree_Click(object sender, MouseEventArgs e)
         {
             if (e.Button == MouseButtons.Right)
             {
                 this.messagesTree.SelectedNode = this.messagesTree.GetNodeAt(e.X, e.Y);
+                this.UpdateRibbonButtons();
             }
         }
 
@@ -1216,7 +1220,7 @@ namespace ELMStart
         /// </summary>
         private void OpenSettingsUi(object sender, EventArgs e)
         {
-            var settingsUi = new SettingsUi();
+            using var settingsUi = new SettingsUi();
             if (settingsUi.ShowDialog() == DialogResult.OK)
             {
                 this.SetTitle();
@@ -1224,7 +1228,7 @@ namespace ELMStart
         }
         private void OpenParameterUi(object sender, EventArgs e)
         {
-            var settingsUi = new ParameterUi();
+            using var settingsUi = new ParameterUi();
             settingsUi.ShowDialog();
         }
 
@@ -1234,7 +1238,7 @@ namespace ELMStart
         /// </summary>
         private void CreateNewYearlyMessage()
         {
-            CreateYearlyMsg createYearlyMsg = new CreateYearlyMsg();
+            using CreateYearlyMsg createYearlyMsg = new CreateYearlyMsg();
             if (createYearlyMsg.ShowDialog() == DialogResult.OK)
             {
                 this.UpdateUI();
@@ -1248,7 +1252,7 @@ namespace ELMStart
 
         private void CreateNewQstMessage()
         {
-            CreateQstMsg createQstMsg = new CreateQstMsg();
+            using CreateQstMsg createQstMsg = new CreateQstMsg();
             if (createQstMsg.ShowDialog() == DialogResult.OK)
             {
                 this.UpdateUI();
@@ -1262,7 +1266,7 @@ namespace ELMStart
 
         private void CreateNewAhvEmaMessage()
         {
-            CreateAHVEntryExit createAhvEmaVmsg = new CreateAHVEntryExit();
+            using CreateAHVEntryExit createAhvEmaVmsg = new CreateAHVEntryExit();
             if (createAhvEmaVmsg.ShowDialog() == DialogResult.OK)
             {
                 this.UpdateUI();

@@ -26,7 +26,15 @@ namespace ELMStart
 				if (isMachineWide)			
 				   proc.StartInfo.Verb = "runas";
 
-				proc.Start();
+				try
+				{
+					proc.Start();
+				}
+				catch (System.ComponentModel.Win32Exception)
+				{
+					// The user declined the elevation; the dialog stays open.
+					return;
+				}
 				// Waiting here means the settings are reloaded only after the installing process
 				// has ended.
 				proc.WaitForExit();

@@ -101,11 +101,14 @@ namespace ELMStart
 				{
 					if (m_XmlText[pos] == '<')
 					{
+						// The search for the enclosing tag goes on before this tag.
+						int tagStart = pos;
 						while (m_XmlText[pos] != '>')
 						{
 							tagText += m_XmlText[pos++];
 						}
 						tagText += ">";
+						pos = tagStart;
 						break;
 					}
 				}
@@ -165,7 +168,7 @@ namespace ELMStart
 			if (Program.ELMMain.AppLanguage == Swissdec.Elm.Viewgen.Shared.Language.fr)
 				xmlTextCompare = "<xs:documentation xml:lang=\"fr\"";
 
-			while (pos++ < m_XmlSchema.Length)
+			while (pos++ < m_XmlSchema.Length - xmlTextCompare.Length)
 			{
 				if (m_XmlSchema.Substring(pos, xmlTextCompare.Length) == xmlTextCompare)
 				{
@@ -214,7 +217,7 @@ namespace ELMStart
 		{
 			if (pos < 0)
 				return 0;
-			if (pos > m_XmlText.Length)
+			if (pos > m_XmlText.Length - 8)
 				pos = m_XmlText.Length - 8;
 			// Scans backward to the nearest "<Person>" and appends EmployeeNumber, Lastname and
 			// Firstname in that order. Returns 0 if none is found.

@@ -160,19 +160,19 @@ namespace Distributor
 
         private static WorkingStateType[] States(string jobKey, string domain, ControlsMultiType[] selections, bool completion, Func<string, string> check)
         {
-            return selections?.Where(s => s.ProcessByDistributor).Select(s => State(jobKey, domain, completion, check?.Invoke(s.institutionIDRef))).ToArray();
+            return selections?.Where(s => s.ProcessByDistributor).Select(s => State(jobKey, domain, completion, check?.Invoke(s.institutionIDRef), s.institutionIDRef)).ToArray();
         }
 
         /// <summary>
-        /// The program shows every institution of a domain with the domain's first job state
-        /// (MessageDeserializer), so the completion and its login are kept per domain of a job.
+        /// The job state of one institution (of the domain for the statistics); the completion and
+        /// its login are kept per domain of a job.
         /// </summary>
-        private static WorkingStateType State(string jobKey, string domain, bool completion, string error)
+        private static WorkingStateType State(string jobKey, string domain, bool completion, string error, string institutionId = null)
         {
             if (error != null)
             {
                 var fault = new FaultStateType { Code = FaultCodeType.ValidationIncomprehensiveData, Error = new[] { Note(error) } };
-                return new WorkingStateType { ItemElementName = ItemChoiceType2.Error, Item = new ErrorResponseType { FaultInformation = new FaultInformationType { FaultState = fault }, EndUserInformation = error } };
+                return new WorkingStateType { ItemElementName = ItemChoiceType2.Error, Item = new ErrorResponseType { FaultInformation = new FaultInformationType { FaultState = fault }, EndUserInformation = error }, institutionIDRef = institutionId };
             }
             string[] login = Login(jobKey, domain, null);
             var credentials = new CredentialsType { Key = login[1], Password = login[2] };
@@ -190,7 +190,7 @@ namespace Distributor
             {
                 success.Result = new ResultType { Credentials = credentials };
             }
-            return new WorkingStateType { ItemElementName = ItemChoiceType2.Success, Item = success };
+            return new WorkingStateType { ItemElementName = ItemChoiceType2.Success, Item = success, institutionIDRef = institutionId };
         }
 
         /// <summary>

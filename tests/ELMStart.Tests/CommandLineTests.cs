@@ -53,6 +53,22 @@ namespace ELMStart.Tests
         }
 
         [Fact]
+        public void CertificatesInstalledMachineWideAreFoundByTheInstallationCheck()
+        {
+            MakeCerts();
+
+            Assert.Equal(0, Run("mono", $"\"{Exe}\" -InstallCerts=machine"));
+            // No copy of the distributor certificate is left in the user's store.
+            using (var store = new X509Store(StoreName.TrustedPeople, StoreLocation.CurrentUser))
+            {
+                store.Open(OpenFlags.ReadWrite);
+                store.Certificates.Cast<X509Certificate2>().ToList().ForEach(store.Remove);
+            }
+            Program.ELMMain = new ElmMain(null);
+            Assert.True(new CertificatesHandler().CheckCertificateInstallation());
+        }
+
+        [Fact]
         public void AClientCertificateThatCannotBeReadFailsWithTheLogInTheTempFolder()
         {
             MakeCerts();

@@ -186,6 +186,16 @@ namespace ELMStart.Tests
 
         public static void Click(Form form, string button) => Field<RibbonButton>(form, button).PerformClick();
 
+        /// <summary>Closes the next message box with OK and keeps its text.</summary>
+        public static void AnswerMessageBox(List<string> texts)
+        {
+            Answer("MessageBoxForm", form =>
+            {
+                texts.Add(Field<string>(form, "msgbox_text"));
+                form.Close();
+            });
+        }
+
         /// <summary>Closes the next message box with the given result.</summary>
         public static void AnswerMessageBox(DialogResult result)
         {

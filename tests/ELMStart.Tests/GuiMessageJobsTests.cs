@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Data;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -68,6 +70,8 @@ namespace ELMStart.Tests
                     GuiDriver.Click(form, "rbnBtnCalculate");
                     var grid = (DataGridView)form.Controls.Find("grid", true)[0];
                     rows = grid.Rows.Count;
+                    // Save as takes the form as it is now, without computing first.
+                    Check(form, "checkBoxUvg");
                     GuiDriver.AnswerSaveFileDialog(saveAs);
                     grid.ContextMenuStrip.Items["toolStripMenuSaveAs"].PerformClick();
                     GuiDriver.Click(form, "rbnBtnSave");
@@ -82,6 +86,7 @@ namespace ELMStart.Tests
             });
             Assert.Equal(4, rows);
             Assert.Contains("Lindenhof Handels AG", File.ReadAllText(saveAs));
+            Assert.Contains("UVGLAASalary", File.ReadAllText(saveAs));
             File.Delete(saveAs);
         }
 
@@ -112,6 +117,8 @@ namespace ELMStart.Tests
                 GuiDriver.Answer("CreateAHVEntryExit", form =>
                 {
                     MarchToSeptember(form);
+                    // The new period empties the list, whose columns stay.
+                    Assert.NotNull(GuiDriver.Field<DataGridView>(form, "grid").Columns["Pid"]);
                     GuiDriver.Click(form, "rbnBtnCalculate");
                     Check(form, "checkboxTestmessage");
                     GuiDriver.Click(form, "rbnBtnOk");
@@ -162,12 +169,101 @@ namespace ELMStart.Tests
                 NewYearlyMessage(dir, "checkBoxAhv", "checkBoxFak");
                 NewYearlyMessage(dir, "checkBoxUvg");
                 string deleted = Message(GuiDriver.Tree(dir).SelectedNode).RequestID;
+                // A right click on empty space of the tree leaves nothing to delete.
+                TreeView tree = GuiDriver.Tree(dir);
+                typeof(Control).GetMethod("OnMouseClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                    .Invoke(tree, new object[] { new MouseEventArgs(MouseButtons.Right, 1, 5, tree.Height - 5, 0) });
+                Assert.False(GuiDriver.Field<RibbonButton>(dir, "rbnBtnDelete").Enabled);
+                tree.SelectedNode = tree.Nodes[0];
 
                 GuiDriver.Click(dir, "rbnBtnDelete");
 
                 Assert.NotEqual(deleted, Message(GuiDriver.Tree(dir).Nodes.Cast<TreeNode>().Single()).RequestID);
                 Assert.Empty(Directory.GetFiles(SampleProgram.SettingsFolder, "*" + deleted + "*", SearchOption.AllDirectories));
             });
+        }
+
+        [Fact]
+        public void NoDialogSavesAMessageWhileNobodyIsSelected()
+        {
+            GuiDriver.Start(dir =>
+            {
+                Refused(dir, "CreateYearlyMsg", "rbnBtnYearlyMessage", "rbnBtnSave", form =>
+                {
+                    Check(form, "checkBoxAhv", "checkBoxFak");
+                    GuiDriver.Click(form, "rbnBtnCalculate");
+                    Nobody(form);
+                });
+                Refused(dir, "CreateQstMsg", "rbnBtnQstMessage", "rbnBtnSave", form =>
+                {
+                    ((ComboBox)form.Controls.Find("comboBoxMonth", true)[0]).SelectedIndex = 8;
+                    Check(form, "checkboxAllCantons");
+                    GuiDriver.Click(form, "rbnBtnCalculate");
+                    Nobody(form);
+                });
+                Refused(dir, "CreateAHVEntryExit", "rbnBtnAhvEma", "rbnBtnOk", form =>
+                {
+                    MarchToSeptember(form);
+                    GuiDriver.Click(form, "rbnBtnCalculate");
+                    Nobody(form);
+                });
+                Assert.Empty(GuiDriver.Tree(dir).Nodes);
+            });
+        }
+
+        [Fact]
+        public void ACalculationThatFailsIsReportedAndNoDialogSavesIt()
+        {
+            var texts = new List<string>();
+            GuiDriver.Start(dir =>
+            {
+                // A workplace without its municipality number.
+                DataTable workplaces = Program.ELMMain.DB.Tbl("Bur");
+                workplaces.Columns["MunId"].AllowDBNull = true;
+                workplaces.Rows[0]["MunId"] = DBNull.Value;
+                // Computing and then saving each report the workplace.
+                Action<Form> compute = form =>
+                {
+                    GuiDriver.AnswerMessageBox(texts);
+                    GuiDriver.AnswerMessageBox(texts);
+                    GuiDriver.Click(form, "rbnBtnCalculate");
+                };
+                Refused(dir, "CreateYearlyMsg", "rbnBtnYearlyMessage", "rbnBtnSave", form =>
+                {
+                    Check(form, "checkBoxAhv", "checkBoxFak");
+                    compute(form);
+                });
+                Refused(dir, "CreateQstMsg", "rbnBtnQstMessage", "rbnBtnSave", compute);
+                Refused(dir, "CreateAHVEntryExit", "rbnBtnAhvEma", "rbnBtnOk", compute);
+                Assert.Empty(GuiDriver.Tree(dir).Nodes);
+            });
+            Assert.Equal(6, texts.Count(text => text.Contains("Hauptsitz Z")));
+        }
+
+        /// <summary>
+        /// Opens the dialog, prepares it and clicks its save button: the dialog stays open, and is
+        /// then cancelled.
+        /// </summary>
+        private static void Refused(ELMDir dir, string dialog, string open, string save, Action<Form> prepare)
+        {
+            GuiDriver.Answer(dialog, form =>
+            {
+                prepare(form);
+                GuiDriver.Click(form, save);
+                Assert.True(form.Visible);
+                GuiDriver.Click(form, "rbnBtnCancel");
+            });
+            GuiDriver.Click(dir, open);
+        }
+
+        /// <summary>Unticks every selected person of the dialog's grid.</summary>
+        private static void Nobody(Form form)
+        {
+            var grid = (DataGridView)form.Controls.Find("grid", true)[0];
+            foreach (DataGridViewRow row in grid.Rows.Cast<DataGridViewRow>().Where(row => Convert.ToBoolean(row.Cells["Elm"].Value)).ToList())
+            {
+                GuiDriver.ClickCell(grid, "Elm", row.Index);
+            }
         }
 
         /// <summary>A new yearly message for the given domains, computed and saved by OK.</summary>

@@ -108,6 +108,7 @@ namespace ELMStart.Tests
 
                     // Per message for the AHV entry/exit message, whose PDF waits for all results.
                     GuiDriver.Tree(dir).SelectedNode = GuiDriver.Tree(dir).Nodes[1];
+                    Assert.False(GuiDriver.Field<RibbonButton>(dir, "rbnBtnCreatePdf").Enabled);
                     GuiDriver.Click(dir, "rbnBtnGetResult");
                     Assert.Equal("progress_full", GuiDriver.Tree(dir).Nodes[1].ImageKey);
 
@@ -139,14 +140,20 @@ namespace ELMStart.Tests
                 GuiDriver.Field<ToolStripMenuItem>(dir, "toolStripMenuItem_PdfErstellen").PerformClick();
 
                 // ValidatePretty reads the schema text beside the exe, here the test host.
+                // Its entry for the unknown element has no description.
                 string schemaText = Path.Combine(Application.StartupPath, "SalaryDeclaration.txt");
-                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SalaryDeclaration.txt"), schemaText, true);
+                File.WriteAllText(schemaText, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SalaryDeclaration.txt")).Replace("</xs:schema>", "<xs:element name=\"Hobby\" />\n</xs:schema>"));
                 // An element the schema does not know.
                 int end = File.ReadAllText(request).IndexOf("</Particulars>");
                 File.WriteAllText(request, File.ReadAllText(request).Insert(end, "<Hobby>Chess</Hobby>"));
                 GuiDriver.Answer("ValidatePretty", form =>
                 {
                     errorText = form.Controls.Find("richTextBox1", true)[0].Text;
+                    // Selecting a name in the declaration shows its schema entry.
+                    var declaration = (RichTextBox)form.Controls.Find("richTextBox2", true)[0];
+                    declaration.Select(declaration.Text.IndexOf("Hobby"), 5);
+                    typeof(RichTextBox).GetMethod("OnSelectionChanged", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(declaration, new object[] { EventArgs.Empty });
+                    Assert.Contains("name=\"Hobby\"", declaration.Text);
                     form.Close();
                 });
                 GuiDriver.Click(dir, "rbnBtnCreatePdf");
@@ -173,9 +180,9 @@ namespace ELMStart.Tests
                     GuiDriver.Answer("SettingsUi", form =>
                     {
                         ((CheckBox)form.Controls.Find("checkboxTestUrl", true)[0]).Checked = true;
-                        AnswerMessageBox(results);
+                        GuiDriver.AnswerMessageBox(results);
                         GuiDriver.Click(form, "RbnBtnInstallCheck");
-                        AnswerMessageBox(results);
+                        GuiDriver.AnswerMessageBox(results);
                         GuiDriver.Click(form, "RbnBtnConnectionTest");
                         ((CheckBox)form.Controls.Find("checkboxProxyServer", true)[0]).Checked = true;
                         form.Controls.Find("textboxProxyHostPort", true)[0].Text = "proxy.lindenhof.ch:8080";
@@ -239,16 +246,6 @@ namespace ELMStart.Tests
                 read().Domains.ToList().ForEach(domain => DistributorStandIn.Release(domain.Institutions.First().Completion));
             }
             return read();
-        }
-
-        /// <summary>Closes the next message box with OK and keeps its text.</summary>
-        private static void AnswerMessageBox(System.Collections.Generic.List<string> texts)
-        {
-            GuiDriver.Answer("MessageBoxForm", form =>
-            {
-                texts.Add(GuiDriver.Field<string>(form, "msgbox_text"));
-                form.Close();
-            });
         }
 
         /// <summary>The node of the first message's domain whose institutions are of type T.</summary>

@@ -36,11 +36,12 @@ namespace ELMStart.Tests
 
             Reply(message, "_2", Status(new JobStateType
             {
-                AHVAVS = new[] { State(true) },
-                FAKCAF = new[] { State(false), State(false) },
-                UVGLAA = new[] { new WorkingStateType { ItemElementName = ItemChoiceType2.Processing, Item = new EmptyType() } },
-                UVGZLAAC = new[] { State(true) },
-                KTGAMC = new[] { State(true) },
+                AHVAVS = new[] { State(true, "#AHV-AVS") },
+                // Each fund shows its own job state, whatever the order of the reply.
+                FAKCAF = new[] { new WorkingStateType { ItemElementName = ItemChoiceType2.Processing, Item = new EmptyType(), institutionIDRef = "#025.000" }, State(false, "#001.000") },
+                UVGLAA = new[] { new WorkingStateType { ItemElementName = ItemChoiceType2.Processing, Item = new EmptyType(), institutionIDRef = "#SUVA" } },
+                UVGZLAAC = new[] { State(true, "#AXA") },
+                KTGAMC = new[] { State(true, "#SWICA") },
                 Statistic = State(false),
                 Tax = new[] { CantonAddressType.ZH, CantonAddressType.GE }.Select(canton => new TaxWorkingStateType
                 {
@@ -56,7 +57,7 @@ namespace ELMStart.Tests
             Assert.Equal("Info", status.Plausibility.Infos.Single().Description);
             Assert.Equal("Warning", status.Plausibility.Warnings.Single().Description);
             Assert.Equal(new[] { typeof(TaxInstitution), typeof(TaxInstitution) }, message.Domains.Last().Institutions.Select(i => i.GetType()));
-            Assert.Equal("Status Completion Completion Status Status Status Completion Result Result", string.Join(" ", message.Domains.SelectMany(d => d.Institutions).Select(i => i.Progress)));
+            Assert.Equal("Status Completion Status Status Status Status Completion Result Result", string.Join(" ", message.Domains.SelectMany(d => d.Institutions).Select(i => i.Progress)));
             Assert.Contains(message.Domains.Last().Institutions.First().ResultText(), line => line["message"].EndsWith(": 2"));
 
             // The results as an institution computes them from the declared totals.
@@ -113,7 +114,12 @@ namespace ELMStart.Tests
             Assert.IsType<QstMessage>(message);
             Assert.Equal(totals.Select(t => "QstInstitution " + t.institutionIDRef), Institutions(message));
 
-            Reply(message, "_2", Status(new JobStateType { TaxAtSource = totals.Select(t => State(false)).ToArray() }));
+            // Each canton shows its own job state: the last canton's job was refused.
+            WorkingStateType refused = new WorkingStateType { ItemElementName = ItemChoiceType2.Error, Item = new ErrorResponseType(), institutionIDRef = totals.Last().institutionIDRef };
+            Reply(message, "_2", Status(new JobStateType { TaxAtSource = totals.Take(1).Select(t => State(false, t.institutionIDRef)).Prepend(refused).ToArray() }));
+            Assert.Equal(new[] { Progress.Completion, Progress.Error }, Read(message).Domains.Single().Institutions.Select(institution => institution.Progress).ToArray());
+
+            Reply(message, "_2", Status(new JobStateType { TaxAtSource = totals.Select(t => State(false, t.institutionIDRef)).ToArray() }));
             message = Read(message);
             Assert.All(message.Domains.Single().Institutions, institution => Assert.Equal(Progress.Completion, institution.Progress));
 
@@ -129,6 +135,11 @@ namespace ELMStart.Tests
             {
                 Assert.Contains(ResultText(message, total.institutionIDRef), text => text.Contains(total.TotalMonth.TotalTaxAtSource.ToString(main.AppCulture)));
             }
+
+            // A canton that the declaration does not give the distributor to process is not listed.
+            message.Request.Job.Addressees.TaxAtSource[0].ProcessByDistributor = false;
+            main.Transm.SaveRequest(ProtectionLevel.Sign, message.Request);
+            Assert.Equal(new[] { totals[1].institutionIDRef }, Read(message).Domains.Single().Institutions.Select(institution => institution.InstitutionID));
         }
 
         /// <summary>
@@ -185,7 +196,7 @@ namespace ELMStart.Tests
         /// <summary>
         /// An accepted job: an insurance that needs its completion gets the page, the others their login.
         /// </summary>
-        private static WorkingStateType State(bool completion)
+        private static WorkingStateType State(bool completion, string institutionId = null)
         {
             var credentials = new CredentialsType { Key = "key", Password = "password" };
             var success = new SuccessResponseType { ResponseState = new ResponseStateType { Code = ResponseCodeType.Accepted } };
@@ -197,7 +208,7 @@ namespace ELMStart.Tests
             {
                 success.Result = new ResultType { Credentials = credentials };
             }
-            return new WorkingStateType { ItemElementName = ItemChoiceType2.Success, Item = success };
+            return new WorkingStateType { ItemElementName = ItemChoiceType2.Success, Item = success, institutionIDRef = institutionId };
         }
 
         private static NotificationType1 Note(string text)

@@ -35,14 +35,15 @@ namespace ELMStart.Tests
         }
 
         [Fact]
-        public void AShortFileGivesNullsForTheMissingKeys()
+        public void AShortFileOfAnOlderVersionKeepsTheDefaultsOfTheMissingKeys()
         {
             var dir = NewFolder();
             File.WriteAllLines(dir + "elm.cfg", new[] { "A", "B" });
             var cfg = new ElmCfg(dir);
             Assert.Equal("B", cfg.GetValue(ElmCfg.TEST_ServiceCertInfo));
-            Assert.Null(cfg.GetValue(ElmCfg.MonitoringId));
-            Assert.Null(cfg.GetValue(ElmCfg.ClientCertLocation));
+            Assert.Equal("sage", cfg.GetValue(ElmCfg.MonitoringId));
+            cfg.SetValue(ElmCfg.TEST_ServiceCert, "C");
+            Assert.Equal("0", File.ReadAllLines(dir + "elm.cfg")[ElmCfg.ClientCertLocation - 1]);
         }
     }
 }

@@ -92,9 +92,9 @@ namespace ELMStart.DataProcessing
             {
                 DateTime entryDate = entryDates.First();
                 DateTime exitDate = exitDates.First();
-                // If the entry is not before the exit, no tag is made, and the person is removed
+                // If the entry is after the exit, no tag is made, and the person is removed
                 // further down.
-                if (entryDate < exitDate)
+                if (entryDate <= exitDate)
                 {
                     AHVAVSSalaryType ahvSalary = new AHVAVSSalaryType
                     {
@@ -300,8 +300,8 @@ namespace ELMStart.DataProcessing
                             }
                             else
                             {
-                                // Exit for loop if last period is reached
-                                break;
+                                // Go on with the next row if this row's last period is reached
+                                continue;
                             }
                         }
 

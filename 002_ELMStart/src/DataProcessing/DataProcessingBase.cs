@@ -106,7 +106,7 @@ namespace ELMStart.DataProcessing
         protected virtual void DefinePostPaymentPeriod(string satList)
         {
             // Sort InsurancePeriods to have the first one
-            InsurancePeriods.OrderBy(x => x.From);
+            InsurancePeriods = InsurancePeriods.OrderBy(x => x.From).ToList();
 
             // Removes post payment if the first insurance period already starts on the year start
             if (InsurancePeriods.Count > 0)
@@ -140,8 +140,8 @@ namespace ELMStart.DataProcessing
             insurancePeriod.From_Calc = fromCalc;
             insurancePeriod.To_Calc = toCalc;
 
-            FilterPersonDeductions.OrderByDescending(x => x.Field<DateTime>("ValidTo"));
-            foreach (DataRow dr in FilterPersonDeductions)
+            // The latest-ending deduction that ended before the year is used.
+            foreach (DataRow dr in FilterPersonDeductions.OrderByDescending(x => Tools.GetRowDateMax(x, "ValidTo")))
             {
                 if (Tools.GetRowDateMax(dr, "ValidTo") < (Program.ELMMain.YearStart))
                 {

@@ -155,7 +155,7 @@ namespace ELMStart.DataProcessing
                             // the day after and is matched against later stretches. For example, a
                             // deduction from 1 Jan to 31 Dec, with ZH until 30 Jun and BE from 1
                             // Jul, gives the periods 1 Jan–30 Jun ZH and 1 Jul–31 Dec BE.
-                            if (DateTime.Compare(dtFrom, wpPeriod.To) < 0 && DateTime.Compare(dtTo, wpPeriod.To) > 0)
+                            if (DateTime.Compare(dtFrom, wpPeriod.To) <= 0 && DateTime.Compare(dtTo, wpPeriod.To) > 0)
                             {
                                 InsurancePeriod transPeriod = new InsurancePeriod();
                                 transPeriod.From = dtFrom;

@@ -127,7 +127,11 @@ namespace ELMStart.DataProcessing
                 bool firstPeriod = i == 0 ? true : false;
                 bool lastPeriod = i == InsurancePeriods.Count - 1 ? true : false;
                 InsurancePeriods[i].From_Calc = new DateTime(InsurancePeriods[i].From.Year, InsurancePeriods[i].From.Month, 1);
-                InsurancePeriods[i].To_Calc = new DateTime(InsurancePeriods[i].To.Year, InsurancePeriods[i].To.Month, DateTime.DaysInMonth(InsurancePeriods[i].To.Year, InsurancePeriods[i].To.Month));
+                // The final pass keeps the calculation ends of the per-type pass.
+                if (!finalTreatment)
+                {
+                    InsurancePeriods[i].To_Calc = new DateTime(InsurancePeriods[i].To.Year, InsurancePeriods[i].To.Month, DateTime.DaysInMonth(InsurancePeriods[i].To.Year, InsurancePeriods[i].To.Month));
+                }
                 // In the per-type pass, the previous period's calculation end is cut to the day
                 // before this period starts, so a shared month is counted only once, in the later
                 // period. For example, 1 Jan to 15 Apr followed by 16 Apr to 31 Dec gives the
@@ -254,7 +258,7 @@ namespace ELMStart.DataProcessing
 
         protected override void DefinePostPaymentPeriod(string satList)
         {
-            InsurancePeriods.OrderBy(x => x.From);
+            InsurancePeriods = InsurancePeriods.OrderBy(x => x.From).ToList();
 
             
             // Cover starting on the first day of the year leaves no earlier gap for back pay.

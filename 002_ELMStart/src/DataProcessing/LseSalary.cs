@@ -173,9 +173,8 @@ namespace ELMStart.DataProcessing
                         // year.
                         insurance.From = Program.ELMMain.YearStart.AddYears(-1);
                     }
-                    // Max throws when there was no exit in the previous year, so this branch needs
-                    // at least one exit date from then.
-                    insurance.To = exitDates2.Max();
+                    // With no exit last year, the period ends at the end of the previous year.
+                    insurance.To = exitDates2.Count > 0 ? exitDates2.Max() : Program.ELMMain.YearStart.AddDays(-1);
                     insurance.From_Calc = Program.ELMMain.YearStart;
                     insurance.To_Calc = Program.ELMMain.YearEnd;
                 }

@@ -328,8 +328,8 @@ namespace ELMStart.DataProcessing
 		}
 
 		/// <summary>
-		/// The annuity totals use SAS numbers 1–7 for gross and 10–12 for net. Here the deductions
-		/// are subtracted with their stored sign, not negated first.
+		/// The annuity totals use SAS numbers 1–7 for gross and 10–12 for net. The deductions are
+		/// summed as negative values, so adding them reduces the net income.
 		/// </summary>
 		private TaxAnnuityType DoTaxAnnuity(string pid, InsurancePeriod period)
 		{
@@ -347,9 +347,9 @@ namespace ELMStart.DataProcessing
 			decimal netIncome;
 			netIncome = 0;
 			netIncome = grossIncome;
-			netIncome = netIncome - GetSasNumTotal(10, period);
-			netIncome = netIncome - GetSasNumTotal(11, period);
-			netIncome = netIncome - GetSasNumTotal(12, period);
+			netIncome = netIncome + GetSasNumTotal(10, period);
+			netIncome = netIncome + GetSasNumTotal(11, period);
+			netIncome = netIncome + GetSasNumTotal(12, period);
 
 			TaxAnnuityType taxAnnuity = new TaxAnnuityType
 			{

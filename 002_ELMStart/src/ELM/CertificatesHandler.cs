@@ -242,10 +242,10 @@ namespace ELMStart.ELM
             // Substring match on the subject, so any certificate whose subject contains this text
             // counts as installed.
             string CompareString = "C=CH, O=Swissdec, CN=Distributor";
-            // Distributor certificate
-            using (X509Store store = new X509Store(StoreName.TrustedPeople, StoreLocation.CurrentUser))
+            // Distributor certificate, in the store of the last install
+            using (X509Store store = new X509Store(StoreName.TrustedPeople, Program.ELMMain.Cfg.GetClientCertificateLocation()))
             {
-                store.Open(OpenFlags.ReadWrite);
+                store.Open(OpenFlags.ReadOnly);
                 var certCol = store.Certificates.GetEnumerator();
                 while (certCol.MoveNext())
                 {

@@ -39,11 +39,10 @@ namespace ELMStart.ELM
             using (StreamReader stream = new StreamReader(this.filePath))
             {
                 // The file position decides the key, not the content. If the file has fewer lines,
-                // ReadLine returns null for the missing keys; if it has more, the extra lines are
-                // ignored.
+                // the missing keys keep their values; if it has more, the extra lines are ignored.
                 for (int key = this.GetMinKey(); key <= this.GetMaxKey(); key++)
                 {
-                    this.settingDictionary[key] = stream.ReadLine();
+                    this.settingDictionary[key] = stream.ReadLine() ?? this.settingDictionary[key];
                 }
             }
         }

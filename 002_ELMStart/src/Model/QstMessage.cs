@@ -92,8 +92,7 @@ namespace ELMStart.Model
                 if (IsSent)
                 {
                     progress = Progress.Sent;
-                    // Status must be non-null once IsSent is true, else this throws.
-                    if (Status.Plausibility?.CheckingFinished ?? false)
+                    if (Status?.Plausibility?.CheckingFinished ?? false)
                     {
                         progress = Progress.Result;
                         foreach (var domain in Domains)

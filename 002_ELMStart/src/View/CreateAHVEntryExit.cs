@@ -194,15 +194,15 @@ namespace ELMStart.View
                 {
                     return;
                 }
-                // A header click (RowIndex -1) inverts each row on its own rather than setting all
-                // rows to one value. An empty cell counts as unchecked.
+                // A header click (RowIndex -1) selects every row, or unselects every row when all
+                // are selected. An empty cell counts as unchecked.
                 if (args.RowIndex < 0)
                 {
+                    bool selectAll = grid.Rows.Cast<DataGridViewRow>().Any(row => !System.Convert.ToBoolean(row.Cells[args.ColumnIndex].Value));
                     foreach (DataGridViewRow row in grid.Rows)
                     {
                         var cell = row.Cells[args.ColumnIndex];
-                        bool isChecked = System.Convert.ToBoolean(cell.Value);
-                        cell.Value = !isChecked;
+                        cell.Value = selectAll;
                     }
                 }
                 else
@@ -268,6 +268,8 @@ namespace ELMStart.View
                 // This rebuilds the request from the current filter. A FormatException carries the
                 // workplace ID and name in Data for the error text.
                 salaryRequest = salDec.DoSwissdec(filterData);
+                // Only a calculation without error counts.
+                isCalculated = true;
             }
             catch (System.FormatException ex)
             {
@@ -277,7 +279,6 @@ namespace ELMStart.View
             // The grid is refilled even after an error so that each person's state and message are
             // shown.
             FillGrid();
-            isCalculated = true;
         }
 
         private void RbnBtnCalculate_Click(object sender, System.EventArgs e)
@@ -290,6 +291,11 @@ namespace ELMStart.View
             if (!IsCalculationOk())
             {
                 CalculateMessage();
+            }
+            // Nothing is saved while the calculation still fails the check.
+            if (!IsCalculationOk())
+            {
+                return;
             }
 
             // This must run before SaveRequest so that the saved files take their name from this
@@ -318,7 +324,7 @@ namespace ELMStart.View
             // A new date range drops the listed people, so a calculation is needed before anything
             // can be sent.
             filterData.PersList.RemoveAllPeople();
-            grid.DataSource = new BindingSource { filterData.PersList };
+            grid.DataSource = new BindingSource { DataSource = filterData.PersList.GetPeople() };
 
             isCalculated = false;
         }

@@ -338,14 +338,14 @@ namespace ELMStart.View
                 // Only FormatException is caught here. Its Data["source"] entry is shown under the
                 // message. Any other exception propagates to the caller.
                 this.salaryRequest = this.salDec.DoSwissdec(this.filterData);
+                // Only a calculation without error counts.
+                this.isCalculated = true;
             } catch (FormatException ex) {
                 MessageBox.Show(string.Format("{0}\n{1}", ex.Message, ex.Data["source"]), ELMStart.Properties.Strings.txtError, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
             // The grid is refilled so that the per-person state and messages of this calculation
             // are shown.
             this.FillGrid();
-
-            this.isCalculated = true;
         }
 
         private void Button_Berechnen_Click(object sender, EventArgs e)
@@ -358,6 +358,10 @@ namespace ELMStart.View
             // Save recalculates when the last result is stale, selects nobody or has errors.
             if (!this.IsCalculationOk()) {
                 this.CalculateMessage();
+            }
+            // Nothing is saved while the calculation still fails the check.
+            if (!this.IsCalculationOk()) {
+                return;
             }
 
             // The file name is set from this request's ID before SaveRequest runs.
@@ -377,13 +381,13 @@ namespace ELMStart.View
                     return;
                 }
 
-                // A row index below zero is a click on the header. It inverts each row's selection
-                // one by one rather than selecting all.
+                // A row index below zero is a click on the header. It selects everybody, or
+                // unselects everybody when all are selected.
                 if (args.RowIndex < 0) {
+                    bool selectAll = this.grid.Rows.Cast<DataGridViewRow>().Any(row => !Convert.ToBoolean(row.Cells[args.ColumnIndex].Value));
                     foreach (DataGridViewRow row in this.grid.Rows.Cast<DataGridViewRow>()) {
                         DataGridViewCell cell = row.Cells[args.ColumnIndex];
-                        bool b = Convert.ToBoolean(cell.Value);
-                        cell.Value = !b;
+                        cell.Value = selectAll;
                     }
                 } else {
                     DataGridViewCell cell = this.grid.Rows[args.RowIndex].Cells[args.ColumnIndex];

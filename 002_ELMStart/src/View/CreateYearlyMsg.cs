@@ -28,9 +28,11 @@ namespace ELMStart.View
         private bool isSubstitution = false;
         /// <summary>
         /// One popup is reused for every calculation. A form closed after ShowDialog is hidden, not
-        /// disposed, so it can be shown again.
+        /// disposed, so it can be shown again; it is disposed with this dialog.
         /// </summary>
         ProgressPopup progressPopup = new ProgressPopup();
+        /// <summary>The error of the last calculation on the worker thread, or null.</summary>
+        private Exception calculationError;
 
         private IContainer components;
         public DataGridView grid;
@@ -238,7 +240,7 @@ namespace ELMStart.View
             GetFilterData();
 
             // AHV and FAK are meant to be declared together. Answering No returns before anything
-            // is calculated, so isCalculated and SalaryRequest keep their earlier state.
+            // is calculated, so SalaryRequest keeps its earlier state and Save refuses it.
             if (Filter.Do_AHV != Filter.Do_FAK)
             {
                 if (MessageBox.Show(MessageTexts.AhvAndFakTogether, Strings.txtAnualMessage, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.No)
@@ -253,6 +255,12 @@ namespace ELMStart.View
                 // Blocks until BackgroundWorker_RunWorkerCompleted closes the popup, so FillGrid
                 // below sees the SalaryRequest written by the worker.
                 progressPopup.ShowDialog();
+                // An error of the worker is reported here, and the result stays uncalculated.
+                if (calculationError != null)
+                {
+                    throw calculationError;
+                }
+                isCalculated = true;
             }
             catch (FormatException ex)
             {
@@ -264,8 +272,6 @@ namespace ELMStart.View
             }
 
             FillGrid();
-
-            isCalculated = true;
         }
 
         private void Button_Berechnen_Click(object sender, EventArgs e)
@@ -275,14 +281,16 @@ namespace ELMStart.View
 
         private void Button_SpeichernUnter_Click(object sender, EventArgs e)
         {
-            // Manually generating a new RequestId in case someone selects "Save as" but never selects "OK"
+            // Manually generating a new RequestId in case someone selects "Save as" but never selects "OK",
+            // from the current state of the form
+            GetFilterData();
             SalaryRequest = salDec.DoSwissdec(Filter);
             // The default file name in the dialog is derived from the new RequestID.
             Program.ELMMain.Transm.SetRequestResponseFileName(SalaryRequest.RequestContext.RequestID);
 
             string defaultPath = Program.ELMMain.Transm.RequestFilename;
             
-            SaveFileDialog saveDialog = new SaveFileDialog()
+            using SaveFileDialog saveDialog = new SaveFileDialog()
             {
                 Filter = "XML documents (*.xml)|*.xml",
                 DefaultExt = "xml",
@@ -314,9 +322,9 @@ namespace ELMStart.View
                 CalculateMessage();
             }
 
-            // This returns without closing only when no request has ever been built in this
-            // dialog.
-            if (SalaryRequest == null)
+            // This returns without closing when the calculation still fails the check, e.g. a
+            // person has errors, or when no request has ever been built in this dialog.
+            if (SalaryRequest == null || !IsCalculationOk())
             {
                 return;
             }
@@ -352,11 +360,11 @@ namespace ELMStart.View
                 // select / unselect everybody if column head is clicked
                 if (args.RowIndex < 0)
                 {
+                    bool selectAll = grid.Rows.Cast<DataGridViewRow>().Any(row => !Convert.ToBoolean(row.Cells[args.ColumnIndex].Value));
                     foreach (DataGridViewRow row in grid.Rows.Cast<DataGridViewRow>())
                     {
                         var cell = row.Cells[args.ColumnIndex];
-                        bool isActive = Convert.ToBoolean(cell.Value);
-                        cell.Value = !isActive;
+                        cell.Value = selectAll;
                     }
                 }
                 else
@@ -471,6 +479,7 @@ namespace ELMStart.View
 
         private void BackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            calculationError = e.Error;
             progressPopup.Close();
         }
 
@@ -479,6 +488,10 @@ namespace ELMStart.View
             if (disposing && (components != null))
             {
                 components.Dispose();
+            }
+            if (disposing)
+            {
+                progressPopup.Dispose();
             }
             base.Dispose(disposing);
         }

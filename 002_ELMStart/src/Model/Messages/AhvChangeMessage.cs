@@ -34,8 +34,7 @@ namespace ELMStart.Model.Messages
 				if (IsSent)
 				{
 					progress = Progress.Sent;
-					// Throws when a job key is set but Status is still null.
-					if (Status.Plausibility?.CheckingFinished ?? false)
+					if (Status?.Plausibility?.CheckingFinished ?? false)
 					{
 						progress = Progress.Result;
 						foreach (var domain in Domains)

@@ -50,8 +50,7 @@ namespace ELMStart.Model.Messages
 				if (IsSent)
 				{
 					progress = Progress.Sent;
-					// Status has to be set once the message is sent, or this dereference throws.
-					if (Status.Plausibility?.CheckingFinished ?? false)
+					if (Status?.Plausibility?.CheckingFinished ?? false)
 					{
 						progress = Progress.Result;
 						foreach (var domain in Domains)

@@ -44,7 +44,7 @@ namespace ELMStart.Model.Messages
                 // being validated.
                 if (NodesByName(document, "DeclareSalary").Count() == 0)
                 {
-                    Debugger.Break();
+                    if (Debugger.IsAttached) Debugger.Break();
                     return null;
                 }
 
@@ -203,15 +203,12 @@ namespace ELMStart.Model.Messages
                     item.Completion = null;
                 }
 
-                // Uses the overload without an institution ID, which returns the first _3 file
-                // that contains a result element.
-                var result = ReadResultFile(request.RequestContext.RequestID);
+                // The result file is looked up with the institution ID in the name.
+                var result = ReadResultFile(request.RequestContext.RequestID, institution.institutionID);
 
                 if (result?.SalaryResult.Item.GetType() == typeof(AHVAVSSalaryResultType))
                 {
                     item.Result = result.SalaryResult.Item as AHVAVSSalaryResultType;
-                    // The file name, by contrast, is looked up with the institution ID in the
-                    // name. It can be null even when a result was found.
                     item.ResultFilename = GetResultFilename(request.RequestContext.RequestID, institution.institutionID);
                 }
             }
@@ -421,9 +418,8 @@ namespace ELMStart.Model.Messages
 
                     if (status?.PlausibilityState.Item.GetType() == typeof(PlausibleNotificationsType))
                     {
-                        // Every selected KTG institution takes the first KTG job state. Status is
-                        // not matched to the institution ID.
-                        var jobState = (status.PlausibilityState.Item as PlausibleNotificationsType).JobState.KTGAMC.First();
+                        // Each selected KTG institution takes its own job state.
+                        var jobState = (status.PlausibilityState.Item as PlausibleNotificationsType).JobState.KTGAMC.First(state => state.institutionIDRef == selection.institutionIDRef);
                         item.Status = ReadJobStatus(jobState);
                         item.Completion = ReadCompletion(jobState);
                     }
@@ -483,8 +479,8 @@ namespace ELMStart.Model.Messages
 
                     if (status?.PlausibilityState.Item.GetType() == typeof(PlausibleNotificationsType))
                     {
-                        // Every selected UVGZ institution takes the first UVGZ job state.
-                        var jobState = (status.PlausibilityState.Item as PlausibleNotificationsType).JobState.UVGZLAAC.First();
+                        // Each selected UVGZ institution takes its own job state.
+                        var jobState = (status.PlausibilityState.Item as PlausibleNotificationsType).JobState.UVGZLAAC.First(state => state.institutionIDRef == selection.institutionIDRef);
                         item.Status = ReadJobStatus(jobState);
                         item.Completion = ReadCompletion(jobState);
                     }
@@ -541,8 +537,8 @@ namespace ELMStart.Model.Messages
 
                     if (status?.PlausibilityState.Item.GetType() == typeof(PlausibleNotificationsType))
                     {
-                        // Every selected UVG institution takes the first UVG job state.
-                        var jobState = (status.PlausibilityState.Item as PlausibleNotificationsType).JobState.UVGLAA.First();
+                        // Each selected UVG institution takes its own job state.
+                        var jobState = (status.PlausibilityState.Item as PlausibleNotificationsType).JobState.UVGLAA.First(state => state.institutionIDRef == selection.institutionIDRef);
                         item.Status = ReadJobStatus(jobState);
                         item.Completion = ReadCompletion(jobState);
                     }
@@ -602,8 +598,8 @@ namespace ELMStart.Model.Messages
 
                     if (status?.PlausibilityState.Item.GetType() == typeof(PlausibleNotificationsType))
                     {
-                        // Every selected FAK institution takes the first FAK job state.
-                        var jobState = (status.PlausibilityState.Item as PlausibleNotificationsType).JobState.FAKCAF.First();
+                        // Each selected FAK institution takes its own job state.
+                        var jobState = (status.PlausibilityState.Item as PlausibleNotificationsType).JobState.FAKCAF.First(state => state.institutionIDRef == selection.institutionIDRef);
                         item.Status = ReadJobStatus(jobState);
                         item.Completion = ReadCompletion(jobState);
                     }
@@ -692,9 +688,8 @@ namespace ELMStart.Model.Messages
         }
 
         /// <summary>
-        /// Builds a single withholding tax domain with one institution per TaxAtSource selection.
-        /// Unlike the other builders, it does not skip selections whose ProcessByDistributor is
-        /// false.
+        /// Builds a single withholding tax domain with one institution per TaxAtSource selection
+        /// whose ProcessByDistributor is set.
         /// </summary>
         private IMessageInfos CreateQstMessage(DeclareSalaryRequest request, GetStatusFromDeclareSalaryResponse status)
         {
@@ -718,7 +713,7 @@ namespace ELMStart.Model.Messages
             var domain = message.Domains.First();
 
             // Addressees must not be null here. The TaxAtSource list alone may be null.
-            foreach (var selection in request.Job.Addressees.TaxAtSource ?? Enumerable.Empty<ControlsMultiType>())
+            foreach (var selection in (request.Job.Addressees.TaxAtSource ?? Enumerable.Empty<ControlsMultiType>()).Where(selection => selection.ProcessByDistributor))
             {
                 // The canton key is the reference from character 7 onward. A reference shorter
                 // than 7 characters throws.
@@ -752,8 +747,8 @@ namespace ELMStart.Model.Messages
 
                 if (status?.PlausibilityState.Item.GetType() == typeof(PlausibleNotificationsType))
                 {
-                    // Every canton takes the first withholding tax job state.
-                    var jobState = (status.PlausibilityState.Item as PlausibleNotificationsType).JobState.TaxAtSource.First();
+                    // Each canton takes its own withholding tax job state.
+                    var jobState = (status.PlausibilityState.Item as PlausibleNotificationsType).JobState.TaxAtSource.First(state => state.institutionIDRef == selection.institutionIDRef);
                     item.Status = ReadJobStatus(jobState);
                     item.Completion = ReadCompletion(jobState);
                 }
@@ -900,7 +895,7 @@ namespace ELMStart.Model.Messages
                 }
                 else
                 {
-                    Debugger.Break();
+                    if (Debugger.IsAttached) Debugger.Break();
                 }
             }
             return null;
@@ -936,7 +931,7 @@ namespace ELMStart.Model.Messages
                     }
                     else
                     {
-                        Debugger.Break();
+                        if (Debugger.IsAttached) Debugger.Break();
                     }
                 }
             }
@@ -973,7 +968,7 @@ namespace ELMStart.Model.Messages
                     }
                     else
                     {
-                        Debugger.Break();
+                        if (Debugger.IsAttached) Debugger.Break();
                     }
                 }
             }

@@ -76,6 +76,7 @@ namespace ELMStart
         [XmlChoiceIdentifier("ItemElementName")]
         public object Item { get; set; }
         [XmlIgnore] public ItemChoiceType2 ItemElementName { get; set; }
+        [XmlAttribute] public string institutionIDRef { get; set; }
     }
 
     [XmlType(Namespace = SchemaNamespaces.ServiceTypes)]

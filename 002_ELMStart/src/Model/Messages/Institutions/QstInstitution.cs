@@ -313,21 +313,17 @@ namespace ELMStart.Model.Messages.Institutions
                                             System.Diagnostics.Debugger.Break();
                                         }
                                     }
-
-                                    // This summary sits inside the loop for an unconfirmed person,
-                                    // so it is emitted after each such person using the count
-                                    // collected so far. For example, with employees A confirmed, B
-                                    // unconfirmed and C confirmed, the summary appears once,
-                                    // listing only A.
-                                    if (confirmedEmployees.Count() > 0)
-                                    {
-                                        StringBuilder sbConfirmed = new StringBuilder();
-                                        sbConfirmed.AppendLine($"{MessageTexts.NumberOfPersons}: {confirmedEmployees.Count()}");
-                                        sbConfirmed.AppendLine($"{Strings.txtEmployeeNo}: {string.Join(", ", confirmedEmployees)}");
-                                        yield return new Dictionary<string, string>() { { "icon", "ok" }, { "institutionId", $"{Strings.txtKSTV} {Canton.ToString()}" }, { "message", sbConfirmed.ToString() } };
-                                    }
                                 }
 
+                            }
+
+                            // The summary of all confirmed employees follows the persons.
+                            if (confirmedEmployees.Count() > 0)
+                            {
+                                StringBuilder sbConfirmed = new StringBuilder();
+                                sbConfirmed.AppendLine($"{MessageTexts.NumberOfPersons}: {confirmedEmployees.Count()}");
+                                sbConfirmed.AppendLine($"{Strings.txtEmployeeNo}: {string.Join(", ", confirmedEmployees)}");
+                                yield return new Dictionary<string, string>() { { "icon", "ok" }, { "institutionId", $"{Strings.txtKSTV} {Canton.ToString()}" }, { "message", sbConfirmed.ToString() } };
                             }
                         }
                     }
