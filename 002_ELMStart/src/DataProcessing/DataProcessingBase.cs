@@ -106,7 +106,7 @@ namespace ELMStart.DataProcessing
         protected virtual void DefinePostPaymentPeriod(string satList)
         {
             // Sort InsurancePeriods to have the first one
-            InsurancePeriods = InsurancePeriods.OrderBy(x => x.From).ToList();
+            InsurancePeriods.OrderBy(x => x.From);
 
             // Removes post payment if the first insurance period already starts on the year start
             if (InsurancePeriods.Count > 0)

@@ -258,7 +258,7 @@ namespace ELMStart.DataProcessing
 
         protected override void DefinePostPaymentPeriod(string satList)
         {
-            InsurancePeriods = InsurancePeriods.OrderBy(x => x.From).ToList();
+            InsurancePeriods.OrderBy(x => x.From);
 
             
             // Cover starting on the first day of the year leaves no earlier gap for back pay.

@@ -396,11 +396,10 @@ namespace ELMStart.DataProcessing
                     {
                         for (int i = prev_month + 1; i < tmp.Period.from.Month; i++)
                         {
-                            // The probe date reuses the day of the new entry's start, or the last
-                            // day of a shorter month.
-                            DateTime probe = new DateTime(tmp.Period.from.Year, i, Math.Min(tmp.Period.from.Day, DateTime.DaysInMonth(tmp.Period.from.Year, i)));
-                            if (!Tools.IsPersonEmployedAtDate(this.db, this.Pid, probe) ||
-                                Tools.HasPersonSalaryInMonth(this.db, this.Pid, probe))
+                            // The probe date reuses the day of the new entry's start, so the new
+                            // month must have at least that many days.
+                            if (!Tools.IsPersonEmployedAtDate(this.db, this.Pid, new DateTime(tmp.Period.from.Year, i, tmp.Period.from.Day)) ||
+                                Tools.HasPersonSalaryInMonth(this.db, this.Pid, new DateTime(tmp.Period.from.Year, i, tmp.Period.from.Day)))
                             {
                                 // Closing uses the configured payroll year rather than the entry's
                                 // year, so entries are assumed to lie in that year.

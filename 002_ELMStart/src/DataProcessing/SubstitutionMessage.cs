@@ -87,12 +87,12 @@ namespace ELMStart.DataProcessing
 
         /// <summary>
         /// Takes the month of the first staff member whose first tax-at-source entry has a current
-        /// month, in "yyyy-MM" form; staff without tax-at-source entries are skipped. First()
-        /// throws when no such person exists.
+        /// month, in "yyyy-MM" form. First() throws when no such person exists, and indexing [0]
+        /// throws on an empty salary array.
         /// </summary>
         private static DateTime QstMonth(PersonType[] staff)
         {
-            return DateTime.ParseExact(staff.Where(per => per.TaxAtSourceSalaries?.FirstOrDefault()?.CurrentMonth != null)
+            return DateTime.ParseExact(staff.Where(per => per.TaxAtSourceSalaries[0]?.CurrentMonth != null)
                 .Select(per => per.TaxAtSourceSalaries[0].CurrentMonth).First(), "yyyy-MM", System.Globalization.CultureInfo.InvariantCulture);
         }
 

@@ -92,7 +92,8 @@ namespace ELMStart.Model
                 if (IsSent)
                 {
                     progress = Progress.Sent;
-                    if (Status?.Plausibility?.CheckingFinished ?? false)
+                    // Status must be non-null once IsSent is true, else this throws.
+                    if (Status.Plausibility?.CheckingFinished ?? false)
                     {
                         progress = Progress.Result;
                         foreach (var domain in Domains)

@@ -34,7 +34,8 @@ namespace ELMStart.Model.Messages
 				if (IsSent)
 				{
 					progress = Progress.Sent;
-					if (Status?.Plausibility?.CheckingFinished ?? false)
+					// Throws when a job key is set but Status is still null.
+					if (Status.Plausibility?.CheckingFinished ?? false)
 					{
 						progress = Progress.Result;
 						foreach (var domain in Domains)

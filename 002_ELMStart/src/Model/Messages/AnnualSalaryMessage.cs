@@ -50,7 +50,8 @@ namespace ELMStart.Model.Messages
 				if (IsSent)
 				{
 					progress = Progress.Sent;
-					if (Status?.Plausibility?.CheckingFinished ?? false)
+					// Status has to be set once the message is sent, or this dereference throws.
+					if (Status.Plausibility?.CheckingFinished ?? false)
 					{
 						progress = Progress.Result;
 						foreach (var domain in Domains)
