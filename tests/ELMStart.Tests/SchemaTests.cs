@@ -126,7 +126,9 @@ namespace ELMStart.Tests
             foreach (TaxAtSourceTotalsType total in totals)
             {
                 var quittance = new TaxAtSourceTotalsConsumerType { TotalMonth = total.TotalMonth, CorrectionMonth = total.CorrectionMonth, TotalYear = total.TotalYear };
-                Result(message, "#" + total.institutionIDRef.Substring(7), new TaxAtSourceSalaryResultType { Item = new TaxAtSourceResultSuccessType { Items = new object[] { new DateTime(2024, 4, 10), quittance } } });
+                // Every person's current salary is confirmed.
+                var confirmed = new TaxAtSourcePersonsType { Person = new[] { new TaxAtSourcePersonType { EmployeeNumber = "1002", TaxAtSourceSalaries = new[] { new TaxAtSourceSalaryConsumerType { CurrentConfirmed = new EmptyType1() } } } } };
+                Result(message, "#" + total.institutionIDRef.Substring(7), new TaxAtSourceSalaryResultType { Item = new TaxAtSourceResultSuccessType { Items = new object[] { new DateTime(2024, 4, 10), quittance, confirmed } } });
             }
             message = Read(message);
 
@@ -134,6 +136,7 @@ namespace ELMStart.Tests
             foreach (TaxAtSourceTotalsType total in totals)
             {
                 Assert.Contains(ResultText(message, total.institutionIDRef), text => text.Contains(total.TotalMonth.TotalTaxAtSource.ToString(main.AppCulture)));
+                Assert.Contains(ResultText(message, total.institutionIDRef), text => text.Contains(": 1002"));
             }
 
             // A canton that the declaration does not give the distributor to process is not listed.
