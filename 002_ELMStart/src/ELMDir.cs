@@ -321,25 +321,9 @@ namespace ELMStart
                     // This is an exact type check, so a type derived from AhvChangeMessage takes
                     // the else branch.
                     var isChangeMessage = messageInfos.GetType() == typeof(AhvChangeMessage);
-                    if (isChangeMessage)
-                    {
-                        // The PDF of a change message is made per domain or institution.
-                        this.EnableCreatePdfFunction(enable:false);
-                        foreach (var messageDomain in messageInfos.Domains)
-                        {
-                            if(messageDomain.HasResultsPending)
-                            {
-                                this.EnableResultFunction(enable: true);
-                                break;
-                            }
-                        
-                            this.EnableCreatePdfFunction(enable:false);
-                        }
-                    }
-                    else
-                    {
-                        this.EnableCreatePdfFunction(enable:true);
-                    }
+                    // The PDF of a change message is made per domain or institution; its result
+                    // follows the pending results of its domains below.
+                    this.EnableCreatePdfFunction(enable:!isChangeMessage);
 
                     // Send is only offered before sending, and status only while the job is not
                     // finished. A replacement is only offered for sent messages whose progress is

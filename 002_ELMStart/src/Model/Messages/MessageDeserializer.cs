@@ -902,43 +902,6 @@ namespace ELMStart.Model.Messages
         }
 
         /// <summary>
-        /// Returns the first _3 file for the request that contains a result element. Files without
-        /// one are skipped.
-        /// </summary>
-        private GetResultFromDeclareSalaryResponse ReadResultFile(string requestID)
-        {
-            // Search for the result response file.
-            var statusFiles = Directory.GetFiles(Program.ELMMain.Transm.ResponseXmlPath, "*" + requestID + "_3*.xml", SearchOption.TopDirectoryOnly);
-
-            if (statusFiles.Count() > 0)
-            {
-                foreach (var file in statusFiles)
-                {
-                    XmlDocument statusmessage = new XmlDocument();
-                    statusmessage.Load(file);
-
-                    var nodes = statusmessage.GetElementsByTagName("GetResultFromDeclareSalaryResponse", Program.ELMMain.NamespaceURI_DeclarationServiceTypes);
-
-                    if (nodes.Count > 0)
-                    {
-                        var ser = new XmlSerializer(typeof(GetResultFromDeclareSalaryResponse), nodes[0].NamespaceURI);
-
-                        using (StringReader reader = new StringReader(nodes[0].OuterXml))
-                        {
-                            GetResultFromDeclareSalaryResponse resultInfo = ser.Deserialize(reader) as GetResultFromDeclareSalaryResponse;
-                            return resultInfo;
-                        }
-                    }
-                    else
-                    {
-                        if (Debugger.IsAttached) Debugger.Break();
-                    }
-                }
-            }
-            return null;
-        }
-
-        /// <summary>
         /// Matches exactly "*&lt;requestID&gt;_3&lt;institutionID&gt;.xml". With request "R" and
         /// institution "X", that is "*R_3X.xml".
         /// </summary>
