@@ -1166,7 +1166,7 @@ namespace ELMStart
         /// </summary>
         private void ELMFilter_Load(object sender, EventArgs e)
         {
-            string text = Program.ELMMain.Cfg.GetValue(12);
+            string text = Program.ELMMain.Cfg.GetValue(ElmCfg.ELMFilter_WinPos);
             if (!string.IsNullOrEmpty(text))
             {
                 List<int> values = (from v in text.Split(new char[]{','},
@@ -1188,7 +1188,7 @@ namespace ELMStart
         private void ELMFilter_FormClosed(object sender, FormClosedEventArgs e)
         {
             Rectangle rectangle = this.WindowState == FormWindowState.Normal ? base.DesktopBounds : base.RestoreBounds;
-            Program.ELMMain.Cfg.SetValue(12, string.Format("{0},{1},{2},{3},{4}", new object[]
+            Program.ELMMain.Cfg.SetValue(ElmCfg.ELMFilter_WinPos, string.Format("{0},{1},{2},{3},{4}", new object[]
             {
                 (int) this.WindowState,
                 rectangle.Left,
