@@ -1028,21 +1028,21 @@ namespace ELMStart
             // TaxAtSourceSalaryResultType
             if (result.Item.GetType() == typeof(TaxAtSourceSalaryResultType))
             {
-                TaxAtSourceSalaryResultType statisticType = result.Item as TaxAtSourceSalaryResultType;
+                TaxAtSourceSalaryResultType taxAtSourceSalaryType = result.Item as TaxAtSourceSalaryResultType;
 
-                if (statisticType.Item.GetType() == typeof(TaxAtSourceMinimalResultStateType)) // ResultType
+                if (taxAtSourceSalaryType.Item.GetType() == typeof(TaxAtSourceMinimalResultStateType)) // ResultType
                 {
                     itemChoice = ItemChoiceType8.NOCOMPLETION;
                 }
-                else if (statisticType.Item.GetType() == typeof(ErrorResponseType))
+                else if (taxAtSourceSalaryType.Item.GetType() == typeof(ErrorResponseType))
                 {
-                    ErrorResponseType errorTypeObj = statisticType.Item as ErrorResponseType;
+                    ErrorResponseType errorTypeObj = taxAtSourceSalaryType.Item as ErrorResponseType;
                     return_msg = errorTypeObj.DetailInformation + "\n" + errorTypeObj.EndUserInformation + "\n";
                     itemChoice = ItemChoiceType8.ERROR;
                 }
-                else if (statisticType.Item.GetType() == typeof(TaxAtSourceProcessingType)) // ProcessingResult
+                else if (taxAtSourceSalaryType.Item.GetType() == typeof(TaxAtSourceProcessingType)) // ProcessingResult
                 {
-                    return_msg = (statisticType.Item as TaxAtSourceProcessingType).ExpectedAvailability.ToShortDateString() + "\n";
+                    return_msg = (taxAtSourceSalaryType.Item as TaxAtSourceProcessingType).ExpectedAvailability.ToShortDateString() + "\n";
                     itemChoice = ItemChoiceType8.PROCESSING;
                 }
                 else
@@ -1212,8 +1212,8 @@ namespace ELMStart
         }
         private void OpenParameterUi(object sender, EventArgs e)
         {
-            using var settingsUi = new ParameterUi();
-            settingsUi.ShowDialog();
+            using var parameterUi = new ParameterUi();
+            parameterUi.ShowDialog();
         }
 
         /// <summary>
@@ -1250,8 +1250,8 @@ namespace ELMStart
 
         private void CreateNewAhvEmaMessage()
         {
-            using CreateAHVEntryExit createAhvEmaVmsg = new CreateAHVEntryExit();
-            if (createAhvEmaVmsg.ShowDialog() == DialogResult.OK)
+            using CreateAHVEntryExit createAhvEmaMsg = new CreateAHVEntryExit();
+            if (createAhvEmaMsg.ShowDialog() == DialogResult.OK)
             {
                 this.UpdateUI();
             }
