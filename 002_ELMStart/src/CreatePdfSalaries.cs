@@ -203,8 +203,8 @@ namespace ELMStart
 				myReportInfo.OutputFilename = GetOutputFilename(string.Format("{0}-{1}.pdf", Strings.txtAhvProofOfInsurance, Program.ELMMain.Year));
 				if (myReportInfo.OutputFilename != string.Empty)
 				{
-					AbstractReport AbstractReport = new AhvProofOfInsuranceReport();
-					AbstractReport.GenerateAsFile(ahvEAResultDoc, myReportInfo);
+					AbstractReport abstractReport = new AhvProofOfInsuranceReport();
+					abstractReport.GenerateAsFile(ahvEAResultDoc, myReportInfo);
 					result = true;
 				}
 			}
@@ -240,8 +240,8 @@ namespace ELMStart
 				myReportInfo.OutputFilename = GetOutputFilename(string.Format("{0}-{1}.pdf", Strings.txtAHV, Program.ELMMain.Year));
 				if (myReportInfo.OutputFilename != string.Empty)
 				{
-					AbstractReport AbstractReport = new AhvReport();
-					AbstractReport.GenerateAsFile(document, myReportInfo);
+					AbstractReport abstractReport = new AhvReport();
+					abstractReport.GenerateAsFile(document, myReportInfo);
 					result = true;
 				}
 				// The cursor is set back to waiting because the save dialog in between may have
@@ -327,9 +327,9 @@ namespace ELMStart
 					{
 						// Every person node must have Particulars/EmployeeNumber, or this line
 						// throws and the remaining persons are skipped.
-						string einr = person["Particulars"]["EmployeeNumber"].InnerText;
-						string tmpOutPutFileName = string.Format(@"{0}\{1}-{2}.pdf", OutputFolder,Program.ELMMain.Year, einr);
-						myReportInfo.OutputFilename = tmpOutPutFileName.Replace("\\", "/");
+						string employeeNumber = person["Particulars"]["EmployeeNumber"].InnerText;
+						string personOutputFilename = string.Format(@"{0}\{1}-{2}.pdf", OutputFolder,Program.ELMMain.Year, employeeNumber);
+						myReportInfo.OutputFilename = personOutputFilename.Replace("\\", "/");
 
 						// The viewer is turned off so no PDF opens for each generated file.
 						myReportInfo.Viewer = false;
@@ -445,8 +445,8 @@ namespace ELMStart
 				myReportInfo.OutputFilename = GetOutputFilename(string.Format("{0}-{1}.pdf", Strings.txtUVG, Program.ELMMain.Year));
 				if (myReportInfo.OutputFilename != string.Empty)
 				{
-					AbstractReport AbstractReport = new UvgReport();
-					AbstractReport.GenerateAsFile(document, myReportInfo);
+					AbstractReport abstractReport = new UvgReport();
+					abstractReport.GenerateAsFile(document, myReportInfo);
 					result = true;
 				}
 				Cursor.Current = Cursors.WaitCursor;
