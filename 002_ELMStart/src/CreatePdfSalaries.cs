@@ -169,7 +169,7 @@ namespace ELMStart
         /// </summary>
         private bool CreatePdf(TaxDomain domain,ViewgenDocument document)
         {
-            return this.CreatePdf((TaxInstitution)new TaxInstitution(), document);
+            return this.CreatePdf(new TaxInstitution(), document);
         }
 
         private bool CreatePdf(AhvEaInstitution institution, ViewgenDocument document)
