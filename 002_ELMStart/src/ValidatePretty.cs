@@ -48,8 +48,7 @@ namespace ELMStart
 			{
 				// If parsing fails, m_XmlText keeps the raw file text, and offsets are later
 				// looked up in whichever text is stored.
-				string xmlText = XDocument.Parse(m_XmlText, LoadOptions.PreserveWhitespace).ToString();
-				m_XmlText = xmlText;
+				m_XmlText = XDocument.Parse(m_XmlText, LoadOptions.PreserveWhitespace).ToString();
 			}
 			catch (System.Exception)
 			{				
@@ -263,7 +262,7 @@ namespace ELMStart
 						int pos = Convert.ToInt32(selectString);// 431090
 						// Called first so the person lines appear above the red tag. A non-numeric
 						// selection throws in Convert.ToInt32 before anything is appended.
-						int personPos = getPersonPos(pos);// für die EmployeeNumber
+						getPersonPos(pos);// für die EmployeeNumber
 
 						AppendText(richTextBox2, getTag(pos) + "\n", Color.Red);
 					}
