@@ -159,7 +159,7 @@ namespace ELMStart
 		}
 
 		// Schema-Erklärung anhängen
-		private void addDescripion(int pos, string text)
+		private void addDescription(int pos, string text)
 		{
 			// Liegt die Beschreibung in der gewählten Applikations-Sprache vor
 			string xmlTextCompare = "<xs:documentation xml:lang=\"de\"";
@@ -205,7 +205,7 @@ namespace ELMStart
 					}
 					AppendText(richTextBox2, sTag + "\n", Color.Blue);
 
-					addDescripion(pos, "");
+					addDescription(pos, "");
 					return;
 				}
 			}
