@@ -60,14 +60,14 @@ namespace ELMStart
             var req = message.Request.RequestContext.RequestID;
             // The transmitter sends whatever file name the previous call set, so that call must
             // come first.
-            var error = Program.ELMMain.Transm.SendSalaryDeclaration(Program.ELMMain.Transm.RequestFilename);
+            var response = Program.ELMMain.Transm.SendSalaryDeclaration(Program.ELMMain.Transm.RequestFilename);
             // A non-null response leads to the request file being deleted; the same response is
             // returned to the caller.
-            if (error != null)
+            if (response != null)
             {
                 File.Delete(message.Filename);
             }
-            return error;
+            return response;
         }
 
         public GetStatusFromDeclareSalaryResponse RequestMessageStatus(IMessageInfos message)
