@@ -18,7 +18,7 @@ namespace ELMStart
 		private static int Main(string[] args)
 		{
 			// check command-line args installs certificates only
-			var ch = new CertificatesHandler();
+			var certificatesHandler = new CertificatesHandler();
 			// Certificate installation runs before any other argument is read and exits at once;
 			// the GUI and report parameters are ignored in this mode.
 			if (ReadParameter(args, "-InstallCerts", out var installCerts))
@@ -30,9 +30,9 @@ namespace ELMStart
 					// Any value other than "user" or "machine" installs nothing and still returns
 					// 0.
 					if (installCerts == "user")
-					{ ch.InstallCertificatesUser(); }
+					{ certificatesHandler.InstallCertificatesUser(); }
 					else if (installCerts == "machine")
-					{ ch.InstallCertificatesMachine(); }
+					{ certificatesHandler.InstallCertificatesMachine(); }
 				}
 				catch (Exception e)
 				{
@@ -117,8 +117,8 @@ namespace ELMStart
 				return false;
 			}
 
-			if (ReadParameter(arguments, "-AppVersion", out var apVersion))
-			{ ELMMain.AppVersion = apVersion; }
+			if (ReadParameter(arguments, "-AppVersion", out var appVersion))
+			{ ELMMain.AppVersion = appVersion; }
 			else
 			{
 				MessageBox.Show("Expected Parameter '-AppVersion' is empty");
@@ -139,13 +139,13 @@ namespace ELMStart
 				return false;
 			}
 
-			if (ReadParameter(arguments, "-WithGui", out var guiWith))
+			if (ReadParameter(arguments, "-WithGui", out var withGui))
 			{
 				// Values other than 1 or 0 leave WithGui unchanged and skip every unattended
 				// option.
-				if (Convert.ToInt32(guiWith) == 1)
+				if (Convert.ToInt32(withGui) == 1)
 				{ ELMMain.WithGui = true; }
-				else if (Convert.ToInt32(guiWith) == 0)
+				else if (Convert.ToInt32(withGui) == 0)
 				{
 					ELMMain.WithGui = false;
 
@@ -161,9 +161,9 @@ namespace ELMStart
 
 					if (ReadParameter(arguments, "-ReportType", out var reportType))
 					{
-						var param = Convert.ToInt32(reportType);
+						var reportTypeNumber = Convert.ToInt32(reportType);
 						// A number outside 1 to 8 leaves ReportType unchanged.
-						switch (param)
+						switch (reportTypeNumber)
 						{
 							case 1:
 								ELMMain.ReportType = ElmMain.ReportTypes.WageStatement;
@@ -208,8 +208,8 @@ namespace ELMStart
 						return false;
 					}
 
-					if (ReadParameter(arguments, "-OutFolder", out var out_folder))
-					{ ELMMain.OutputFolder = out_folder; }
+					if (ReadParameter(arguments, "-OutFolder", out var outFolder))
+					{ ELMMain.OutputFolder = outFolder; }
 
 					if (ReadParameter(arguments, "-Month", out var month))
 					{ ELMMain.Month = Convert.ToInt32(month); }
