@@ -274,7 +274,7 @@ public class SettingsUi : Form
         // Cancelling, or an empty selection, leaves the stored path unchanged.
         if (dlg.ShowDialog() == DialogResult.OK && !string.IsNullOrWhiteSpace(dlg.SelectedPath))
         {
-            Program.ELMMain.Cfg.SetValue(21, dlg.SelectedPath);
+            Program.ELMMain.Cfg.SetValue((int)SettingsEnum.PdfSavePath, dlg.SelectedPath);
         }
 
         // Only the path box is reread, so edits made since the last save stay in place.
