@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Security.Cryptography.X509Certificates;
 using System.Windows.Forms;
-using ELM;
 using ELMStart.ELM;
 using global::ELMStart;
 using global::ELMStart.Properties;
