@@ -287,9 +287,7 @@ namespace ELMStart.View
         /// month must be 1 to 12. The year always comes from Program.ELMMain.Year.
         /// </summary>
         private DateTime ConvertMonth(int month) {
-            DateTime dateTimeMonth = new DateTime(Program.ELMMain.Year, month, 1);
-
-            return dateTimeMonth;
+            return new DateTime(Program.ELMMain.Year, month, 1);
         }
 
         private int GetSelectedMonth() {
