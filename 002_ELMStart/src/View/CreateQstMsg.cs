@@ -501,13 +501,13 @@ namespace ELMStart.View
             else {
                 // Only enabled boxes that are still unchecked keep "all cantons" off. Disabled
                 // cantons never block it, and if no canton is enabled at all, the box turns on.
-                IEnumerable<CheckBox> chkCheckedEnabled = ktCheckboxes.Where(chk => chk.Enabled).Where(chk => chk.Checked == false);
+                IEnumerable<CheckBox> chkUncheckedEnabled = ktCheckboxes.Where(chk => chk.Enabled).Where(chk => chk.Checked == false);
 
                 // The "all cantons" handler is detached while its box is set, so that syncing it
                 // from the single boxes does not run AllCantons_Checked and overwrite the user's
                 // individual choices.
                 this.checkboxAllCantons.CheckedChanged -= this.CantonCheckBox_CheckedChanged;
-                if (chkCheckedEnabled.Count() > 0) {
+                if (chkUncheckedEnabled.Count() > 0) {
                     this.checkboxAllCantons.Checked = false;
                 }
                 else {
