@@ -79,14 +79,14 @@ namespace ELMStart.View
             // 
             resources.ApplyResources(this.textboxCommentAhvChanges, "textboxCommentAhvChanges");
             this.textboxCommentAhvChanges.Name = "textboxCommentAhvChanges";
-            this.textboxCommentAhvChanges.TextChanged += new System.EventHandler(this.DisableSave);
+            this.textboxCommentAhvChanges.TextChanged += new System.EventHandler(this.MarkCalculationStale);
             // 
             // checkboxTestmessage
             // 
             resources.ApplyResources(this.checkboxTestmessage, "checkboxTestmessage");
             this.checkboxTestmessage.Name = "checkboxTestmessage";
             this.checkboxTestmessage.UseVisualStyleBackColor = true;
-            this.checkboxTestmessage.CheckedChanged += new System.EventHandler(this.DisableSave);
+            this.checkboxTestmessage.CheckedChanged += new System.EventHandler(this.MarkCalculationStale);
             // 
             // ribbon1
             // 

@@ -314,7 +314,7 @@ namespace ELMStart.View
         }
 
         // sets isCalculated to false to disable sending messages that haven't been calculated
-        private void DisableSave(object sender, System.EventArgs e)
+        private void MarkCalculationStale(object sender, System.EventArgs e)
         {
             isCalculated = false;
         }

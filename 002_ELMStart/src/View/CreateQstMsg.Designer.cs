@@ -194,7 +194,7 @@ namespace ELMStart.View
             resources.ApplyResources(this.checkboxTestmessage, "checkboxTestmessage");
             this.checkboxTestmessage.Name = "checkboxTestmessage";
             this.checkboxTestmessage.UseVisualStyleBackColor = true;
-            this.checkboxTestmessage.CheckedChanged += new System.EventHandler(this.DisableSave);
+            this.checkboxTestmessage.CheckedChanged += new System.EventHandler(this.MarkCalculationStale);
             // 
             // checkboxCantonZh
             // 
@@ -365,7 +365,7 @@ namespace ELMStart.View
             // 
             resources.ApplyResources(this.textboxCommentQst, "textboxCommentQst");
             this.textboxCommentQst.Name = "textboxCommentQst";
-            this.textboxCommentQst.TextChanged += new System.EventHandler(this.DisableSave);
+            this.textboxCommentQst.TextChanged += new System.EventHandler(this.MarkCalculationStale);
             // 
             // checkboxCantonOw
             // 

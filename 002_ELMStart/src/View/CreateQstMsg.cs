@@ -543,7 +543,7 @@ namespace ELMStart.View
         /// This wired handler only marks the calculation stale. Save stays usable and recalculates
         /// first.
         /// </summary>
-        private void DisableSave(object sender, EventArgs e)
+        private void MarkCalculationStale(object sender, EventArgs e)
         {
             this.isCalculated = false;
         }

@@ -97,7 +97,7 @@ namespace ELMStart.View
             // the dialog blocks until the request is built.
             SalaryRequest = salDec.DoSwissdec(Filter);
 
-            // Must follow SetFilterData, because setting the check boxes fires DisableSave, which
+            // Must follow SetFilterData, because setting the check boxes fires MarkCalculationStale, which
             // would clear this flag again.
             isCalculated = true;
             isSubstitution = true;
@@ -465,7 +465,7 @@ namespace ELMStart.View
         /// Wired to every domain check box, the note and the test flag. Any change marks the result
         /// stale, so Save recalculates first.
         /// </summary>
-        private void DisableSave(object sender, EventArgs e)
+        private void MarkCalculationStale(object sender, EventArgs e)
         {
             this.isCalculated = false;
         }
@@ -636,7 +636,7 @@ namespace ELMStart.View
             resources.ApplyResources(this.checkboxTestmessage, "checkboxTestmessage");
             this.checkboxTestmessage.Name = "checkboxTestmessage";
             this.checkboxTestmessage.UseVisualStyleBackColor = true;
-            this.checkboxTestmessage.CheckedChanged += new System.EventHandler(this.DisableSave);
+            this.checkboxTestmessage.CheckedChanged += new System.EventHandler(this.MarkCalculationStale);
             // 
             // labelCommentYearly
             // 
@@ -647,56 +647,56 @@ namespace ELMStart.View
             // 
             resources.ApplyResources(this.textboxCommentYearly, "textboxCommentYearly");
             this.textboxCommentYearly.Name = "textboxCommentYearly";
-            this.textboxCommentYearly.TextChanged += new System.EventHandler(this.DisableSave);
+            this.textboxCommentYearly.TextChanged += new System.EventHandler(this.MarkCalculationStale);
             // 
             // checkBoxStatistic
             // 
             resources.ApplyResources(this.checkBoxStatistic, "checkBoxStatistic");
             this.checkBoxStatistic.Name = "checkBoxStatistic";
             this.checkBoxStatistic.UseVisualStyleBackColor = true;
-            this.checkBoxStatistic.CheckedChanged += new System.EventHandler(this.DisableSave);
+            this.checkBoxStatistic.CheckedChanged += new System.EventHandler(this.MarkCalculationStale);
             // 
             // checkBoxWageStatement
             // 
             resources.ApplyResources(this.checkBoxWageStatement, "checkBoxWageStatement");
             this.checkBoxWageStatement.Name = "checkBoxWageStatement";
             this.checkBoxWageStatement.UseVisualStyleBackColor = true;
-            this.checkBoxWageStatement.CheckedChanged += new System.EventHandler(this.DisableSave);
+            this.checkBoxWageStatement.CheckedChanged += new System.EventHandler(this.MarkCalculationStale);
             // 
             // checkBoxUvgz
             // 
             resources.ApplyResources(this.checkBoxUvgz, "checkBoxUvgz");
             this.checkBoxUvgz.Name = "checkBoxUvgz";
             this.checkBoxUvgz.UseVisualStyleBackColor = true;
-            this.checkBoxUvgz.CheckedChanged += new System.EventHandler(this.DisableSave);
+            this.checkBoxUvgz.CheckedChanged += new System.EventHandler(this.MarkCalculationStale);
             // 
             // checkBoxUvg
             // 
             resources.ApplyResources(this.checkBoxUvg, "checkBoxUvg");
             this.checkBoxUvg.Name = "checkBoxUvg";
             this.checkBoxUvg.UseVisualStyleBackColor = true;
-            this.checkBoxUvg.CheckedChanged += new System.EventHandler(this.DisableSave);
+            this.checkBoxUvg.CheckedChanged += new System.EventHandler(this.MarkCalculationStale);
             // 
             // checkBoxKtg
             // 
             resources.ApplyResources(this.checkBoxKtg, "checkBoxKtg");
             this.checkBoxKtg.Name = "checkBoxKtg";
             this.checkBoxKtg.UseVisualStyleBackColor = true;
-            this.checkBoxKtg.CheckedChanged += new System.EventHandler(this.DisableSave);
+            this.checkBoxKtg.CheckedChanged += new System.EventHandler(this.MarkCalculationStale);
             // 
             // checkBoxFak
             // 
             resources.ApplyResources(this.checkBoxFak, "checkBoxFak");
             this.checkBoxFak.Name = "checkBoxFak";
             this.checkBoxFak.UseVisualStyleBackColor = true;
-            this.checkBoxFak.CheckedChanged += new System.EventHandler(this.DisableSave);
+            this.checkBoxFak.CheckedChanged += new System.EventHandler(this.MarkCalculationStale);
             // 
             // checkBoxAhv
             // 
             resources.ApplyResources(this.checkBoxAhv, "checkBoxAhv");
             this.checkBoxAhv.Name = "checkBoxAhv";
             this.checkBoxAhv.UseVisualStyleBackColor = true;
-            this.checkBoxAhv.CheckedChanged += new System.EventHandler(this.DisableSave);
+            this.checkBoxAhv.CheckedChanged += new System.EventHandler(this.MarkCalculationStale);
             // 
             // contextMenuStrip1
             // 
