@@ -378,53 +378,53 @@ namespace ELMStart.DataProcessing
             int prev_month = 0;
             foreach (CorrectionRecord item in corRecs)
             {
-                TaxCodePeriodItem tmp = new TaxCodePeriodItem(item);
+                TaxCodePeriodItem monthPeriod = new TaxCodePeriodItem(item);
 
                 // The first entry opens the first period, covering just its own month.
                 if (prev_month == 0)
                 {
-                    tmp.Period.until = tmp.Period.from.ConvertToLastDayOfMonth();
-                    newPeriods.Add(tmp);
-                    current = tmp;
-                    prev_month = tmp.Period.from.Month;
+                    monthPeriod.Period.until = monthPeriod.Period.from.ConvertToLastDayOfMonth();
+                    newPeriods.Add(monthPeriod);
+                    current = monthPeriod;
+                    prev_month = monthPeriod.Period.from.Month;
                 }
                 else
                 {
                     // Only a gap of at least one whole month is inspected; for example prev_month
                     // 2 and a new entry in month 5 checks months 3 and 4.
-                    if (prev_month < (tmp.Period.from.Month - 1))
+                    if (prev_month < (monthPeriod.Period.from.Month - 1))
                     {
-                        for (int i = prev_month + 1; i < tmp.Period.from.Month; i++)
+                        for (int i = prev_month + 1; i < monthPeriod.Period.from.Month; i++)
                         {
                             // The probe date reuses the day of the new entry's start, so the new
                             // month must have at least that many days.
-                            if (!Tools.IsPersonEmployedAtDate(this.db, this.Pid, new DateTime(tmp.Period.from.Year, i, tmp.Period.from.Day)) ||
-                                Tools.HasPersonSalaryInMonth(this.db, this.Pid, new DateTime(tmp.Period.from.Year, i, tmp.Period.from.Day)))
+                            if (!Tools.IsPersonEmployedAtDate(this.db, this.Pid, new DateTime(monthPeriod.Period.from.Year, i, monthPeriod.Period.from.Day)) ||
+                                Tools.HasPersonSalaryInMonth(this.db, this.Pid, new DateTime(monthPeriod.Period.from.Year, i, monthPeriod.Period.from.Day)))
                             {
                                 // Closing uses the configured payroll year rather than the entry's
                                 // year, so entries are assumed to lie in that year.
                                 current.Period.until = new DateTime(Program.ELMMain.Year, prev_month, 1).ConvertToLastDayOfMonth();
-                                newPeriods.Add(tmp);
-                                current = tmp;
+                                newPeriods.Add(monthPeriod);
+                                current = monthPeriod;
                                 break;
                             }
                         }
                     }
 
-                    // When the same entry was already added by the gap check, current equals tmp
-                    // here, so no second period is opened for it.
-                    if (considerTaxCodeChange == true && current.EqualTo(tmp) == false)
+                    // When the same entry was already added by the gap check, current equals
+                    // monthPeriod here, so no second period is opened for it.
+                    if (considerTaxCodeChange == true && current.EqualTo(monthPeriod) == false)
                     {
                         current.Period.until = new DateTime(Program.ELMMain.Year, prev_month, 1).ConvertToLastDayOfMonth();
-                        newPeriods.Add(tmp);
-                        current = tmp;
+                        newPeriods.Add(monthPeriod);
+                        current = monthPeriod;
                     }
                     else
                     {
                         // Otherwise the current period is stretched to cover this entry's month.
-                        current.Period.until = tmp.Period.from.ConvertToLastDayOfMonth();
+                        current.Period.until = monthPeriod.Period.from.ConvertToLastDayOfMonth();
                     }
-                    prev_month = tmp.Period.from.Month;
+                    prev_month = monthPeriod.Period.from.Month;
                 }
             }
 
@@ -717,7 +717,7 @@ namespace ELMStart.DataProcessing
             var qstRelatedIds = (from row in db.Tbl("Sat").AsEnumerable()
                 where row.Field<string>("QstDetail") == taxFigure.ToString()
                 select row.Field<int>("Id")).ToArray();
-            decimal tmp = 0;
+            decimal total = 0;
             foreach (var salaryId in qstRelatedIds)
             {
                 var results = from row in db.Tbl("Res").AsEnumerable()
@@ -727,10 +727,10 @@ namespace ELMStart.DataProcessing
                     where row.Field<DateTime>("PeriodDate") <= period.until
                     select row.Field<decimal>("Result");
 
-                tmp += results.Sum();
+                total += results.Sum();
             }
             
-            return Tools.Cvt2DecimalForm(tmp);
+            return Tools.Cvt2DecimalForm(total);
         }
 
         public string GetQstCode(DateTime qstMonth)
