@@ -165,7 +165,7 @@ namespace ELMStart.DataProcessing
                 .Where(row => row.Field<string>("Canton") == canton.CantonShort)
                 .Where(row => row.Field<DateTime>("Date").Year == qstMonth.Year)
                 .Where(row => row.Field<DateTime>("Date").Month == qstMonth.Month)
-                .OrderBy(row => row.Field<DateTime>("Date")).Select(row => (int) (row.Field<int?>("EntryReason") ?? 0));
+                .OrderBy(row => row.Field<DateTime>("Date")).Select(row => row.Field<int?>("EntryReason") ?? 0);
             if (reasons.Count() == 0)
             {
                 return null;
@@ -187,7 +187,7 @@ namespace ELMStart.DataProcessing
                         row.Field<string>("RecordType") == ((int) RecordType.Calculated).ToString())
                 .Where(row => row.Field<DateTime>("Date").Year == qstMonth.Year)
                 .Where(row => row.Field<DateTime>("Date").Month == qstMonth.Month)
-                .OrderBy(row => row.Field<DateTime>("Date")).Select(row => (int) (row.Field<int?>("ChangeReasons") ?? 0));
+                .OrderBy(row => row.Field<DateTime>("Date")).Select(row => row.Field<int?>("ChangeReasons") ?? 0);
             if (reasons.Count() == 0)
             {
                 return false;
@@ -210,7 +210,7 @@ namespace ELMStart.DataProcessing
                 .Where(row => row.Field<string>("Canton") == canton.CantonShort)
                 .Where(row => row.Field<DateTime>("Date").Year == qstMonth.Year)
                 .Where(row => row.Field<DateTime>("Date").Month == qstMonth.Month)
-                .Select(row => (int) (row.Field<int?>("WithdrawReason") ?? 0));
+                .Select(row => row.Field<int?>("WithdrawReason") ?? 0);
             if (reasons.Count() == 0)
             {
                 return null;
