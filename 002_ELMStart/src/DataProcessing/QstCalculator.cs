@@ -903,10 +903,10 @@ namespace ELMStart.DataProcessing
         public CorrectionRecordGroup[] GetCorrectionRecords(DateTime keyDate, CantonData canton)
         {
             //first check corrections of this month that belong to another canton (exit from the current canton)
-            var sidTo = CheckForCantonExit(keyDate, canton);
-            if (sidTo != null)
+            var exitCorrections = CheckForCantonExit(keyDate, canton);
+            if (exitCorrections != null)
             {
-                return sidTo;
+                return exitCorrections;
             }
 
             //check regular corrections
@@ -1012,19 +1012,19 @@ namespace ELMStart.DataProcessing
         private DateTime GetReasonValidAsOfForCorrection(DataRow correctionRecord)
         {
             DateTime original = correctionRecord.Field<DateTime>("Date");
-            var calcs = db.Tbl("Qhi").AsEnumerable()
+            var earlierCorrections = db.Tbl("Qhi").AsEnumerable()
                 .Where(row => row.Field<string>("Pid") == Pid)
                 .Where(row => row.Field<string>("RecordType") == ((int)RecordType.Correction).ToString())
                 .Where(row => row.Field<DateTime>("Date") < correctionRecord.Field<DateTime>("Date"))
                 .OrderByDescending(row => row.Field<DateTime>("Date"));
             // Without earlier corrections the reasons are valid from the correction's own date.
-            if (calcs.Count() == 0)
+            if (earlierCorrections.Count() == 0)
             {
                 return original;
             }
 
             int i = 0;
-            foreach (var item in calcs)
+            foreach (var item in earlierCorrections)
             {
                 i++;
                 var investigatedDate = item.Field<DateTime>("Date");
