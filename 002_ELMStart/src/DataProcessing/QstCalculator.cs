@@ -116,7 +116,7 @@ namespace ELMStart.DataProcessing
                 }
                 else
                 {
-                    AddressType alt = new AddressType
+                    AddressType weeklyAddress = new AddressType
                     {
                         Street = data.Address1WeeklyAddress,
                         ComplementaryLine = data.Address2WeeklyAddress,
@@ -125,7 +125,7 @@ namespace ELMStart.DataProcessing
                         Country = Tools.GetCountryFullName(db, data.CountryWeeklyAddress)
 
                     };
-                    ktr.Item = alt;
+                    ktr.Item = weeklyAddress;
                     
                 }
 
@@ -1160,8 +1160,8 @@ namespace ELMStart.DataProcessing
             {
                 // A row that resolves to null (belongs to another canton with no matching
                 // synchronized correction) is skipped and does not update lastMonth.
-                var mux = PickCalcOrCorrection(item, canton);
-                if (mux != null)
+                var pickedRow = PickCalcOrCorrection(item, canton);
+                if (pickedRow != null)
                 {
                     int item_month = item.Field<DateTime>("Date").Month;
                     if (lastMonth != item_month)
@@ -1169,9 +1169,9 @@ namespace ELMStart.DataProcessing
                         var newEntry = new CorrectionRecord
                         {
                             Month = item.Field<DateTime>("Date"),
-                            Canton = mux.Field<string>("Canton"),
-                            TaxCode = mux.Field<string>("Code"),
-                            PredefinedCategory = mux.Field<string>("QstPredefCat")
+                            Canton = pickedRow.Field<string>("Canton"),
+                            TaxCode = pickedRow.Field<string>("Code"),
+                            PredefinedCategory = pickedRow.Field<string>("QstPredefCat")
                         };
                         respList.Add(newEntry);
                     }
