@@ -725,11 +725,9 @@ namespace ELMStart.DataProcessing
 			}
 
 			// Bemerkung
-			string remark = null;
-			string text43;
-			text43 = string.Empty;
+			string remarkText = string.Empty;
 			// Only the text is used here. SAS 20 contributes its wording, not an amount.
-			GetSasNumTotal(20, out text43, period); 
+			GetSasNumTotal(20, out remarkText, period); 
 
 			decimal partTimeExtWork;
 			partTimeExtWork = descriptionTable.Field<decimal>("PartExtWork");
@@ -738,9 +736,9 @@ namespace ELMStart.DataProcessing
 			if (!string.IsNullOrEmpty(partTimeExtWork.ToString())  
 				&& partTimeExtWork > (decimal)0.1)
 			{
-				if (text43 != string.Empty)
+				if (remarkText != string.Empty)
 				{
-					text43 += "; ";
+					remarkText += "; ";
 				}
 
 				var person = Tools.GetPerson(DB, Pid);
@@ -770,35 +768,34 @@ namespace ELMStart.DataProcessing
 				};
 
 				pTWork += partTimeExtWork.ToString();
-				text43 += pTWork;
+				remarkText += pTWork;
 			}
 
 			if (!string.IsNullOrEmpty(descriptionTable.Field<string>("ExtraNotes")))
 			{
-				if (text43 != string.Empty)
+				if (remarkText != string.Empty)
 				{
-					text43 += "; ";
+					remarkText += "; ";
 				}
 
-				text43 = text43 + descriptionTable.Field<string>("ExtraNotes");
+				remarkText = remarkText + descriptionTable.Field<string>("ExtraNotes");
 			}
 
 			// Geneva withholding tax adds its receipt line. German persons get the German template
 			// and every other language gets the French one.
 			if (IsQstRelevant() && GetQstCanton() == "GE")
 			{
-				if (text43 != string.Empty)
+				if (remarkText != string.Empty)
 				{
-					text43 += "; ";
+					remarkText += "; ";
 				}
 
-				text43 = text43 + GetQstQuitanceGE(period);
+				remarkText = remarkText + GetQstQuitanceGE(period);
 			}
 
-			if (text43 != string.Empty)
+			if (remarkText != string.Empty)
 			{
-				remark = text43.Trim();
-				taxSalary.Remark = remark;
+				taxSalary.Remark = remarkText.Trim();
 			}
 		}
 		#endregion
