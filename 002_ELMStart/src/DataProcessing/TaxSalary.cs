@@ -166,8 +166,7 @@ namespace ELMStart.DataProcessing
 			taxSalaryPeriod.IncomeSpecified = true;
 			taxSalaryPeriod.FringeBenefits = DoNebenleistungen(Pid, period);
 			string text;
-			decimal sum;
-			sum = 0;
+			decimal sum = 0;
 			sum = GetSasNumTotal(5, out text, period);
 			if (sum != 0)
 			{
@@ -242,8 +241,7 @@ namespace ELMStart.DataProcessing
 			}
 
 			//######Berechnung SasType GrossIncome und NetIncome
-			decimal subTotalIncome;
-			subTotalIncome = 0;
+			decimal subTotalIncome = 0;
 			// Gross is Income plus every benefit part that is actually present. Example: 60000
 			// income + 3000 car + 1000 sporadic gives 64000.
 			subTotalIncome = subTotalIncome + taxSalaryPeriod.Income;
@@ -292,8 +290,7 @@ namespace ELMStart.DataProcessing
 
 			taxSalaryPeriod.GrossIncome = Tools.Cvt2DecimalForm(subTotalIncome);
 
-			decimal netIncome;
-			netIncome = 0;
+			decimal netIncome = 0;
 			// Net is gross minus the positive deductions. Example: 64000 − 4000 AHV − 3000 BVG
 			// regular gives 57000.
 			netIncome = subTotalIncome;
@@ -334,8 +331,7 @@ namespace ELMStart.DataProcessing
 		private TaxAnnuityType DoTaxAnnuity(string pid, InsurancePeriod period)
 		{
 			decimal income = GetSasNumTotal(1, period);
-			decimal grossIncome;
-			grossIncome = 0;
+			decimal grossIncome = 0;
 			grossIncome = grossIncome + income;
 			grossIncome = grossIncome + GetSasNumTotal(2, period);
 			grossIncome = grossIncome + GetSasNumTotal(3, period);
@@ -344,8 +340,7 @@ namespace ELMStart.DataProcessing
 			grossIncome = grossIncome + GetSasNumTotal(6, period);
 			grossIncome = grossIncome + GetSasNumTotal(7, period);
 
-			decimal netIncome;
-			netIncome = 0;
+			decimal netIncome = 0;
 			netIncome = grossIncome;
 			netIncome = netIncome + GetSasNumTotal(10, period);
 			netIncome = netIncome + GetSasNumTotal(11, period);
@@ -471,8 +466,7 @@ namespace ELMStart.DataProcessing
 				isSpecified = true;
 			}
 
-			decimal sum;
-			sum = 0;
+			decimal sum = 0;
 			string text = null;
 			sum = GetSasNumTotal(4, out text, period);
 			if (sum != 0)
@@ -674,8 +668,7 @@ namespace ELMStart.DataProcessing
 				taxSalary.StandardRemark.StaffShareMarketValue = grantTypeTax;
 			}
 
-			string text;
-			text = string.Empty;
+			string text = string.Empty;
 			if (descriptionTable.Field<bool>("UtaxIncome"))
 			{
 				if (descriptionTable.Field<bool>("UtaxReasonShares"))
@@ -729,8 +722,7 @@ namespace ELMStart.DataProcessing
 			// Only the text is used here. SAS 20 contributes its wording, not an amount.
 			GetSasNumTotal(20, out remarkText, period); 
 
-			decimal partTimeExtWork;
-			partTimeExtWork = descriptionTable.Field<decimal>("PartExtWork");
+			decimal partTimeExtWork = descriptionTable.Field<decimal>("PartExtWork");
 			// Only amounts above 0.1 are added to the remark. The IsNullOrEmpty check is always
 			// true for a decimal.
 			if (!string.IsNullOrEmpty(partTimeExtWork.ToString())  
