@@ -802,7 +802,7 @@ namespace ELMStart.DataProcessing
 		/// <returns>The Sum</returns>
 		private decimal GetSasNumTotal(int sasNum, out string sasText, InsurancePeriod period)
 		{
-			var helper = decimal.Zero;
+			var amount = decimal.Zero;
 			decimal sum = decimal.Zero;
 			sasText = string.Empty;
 
@@ -842,17 +842,17 @@ namespace ELMStart.DataProcessing
 
 					foreach (DataRow rowRes in resByPid)
 					{
-						helper = rowRes.Field<decimal>("Result");
+						amount = rowRes.Field<decimal>("Result");
 						var satEffect = Int32.Parse(rowRes.Field<string>("SatEffect"));
 						if (satEffect == 1)
 						{
-							sum = sum + helper;
-							sasTextSum += helper;
+							sum = sum + amount;
+							sasTextSum += amount;
 						}
 						else if (satEffect == 2)
 						{
-							sum = sum - helper;
-							sasTextSum -= helper;
+							sum = sum - amount;
+							sasTextSum -= amount;
 						}
 					}
 
