@@ -844,12 +844,12 @@ namespace ELMStart.DataProcessing
 					{
 						amount = rowRes.Field<decimal>("Result");
 						var satEffect = Int32.Parse(rowRes.Field<string>("SatEffect"));
-						if (satEffect == 1)
+						if (satEffect == (int)SalEffect.plus)
 						{
 							sum = sum + amount;
 							sasTextSum += amount;
 						}
-						else if (satEffect == 2)
+						else if (satEffect == (int)SalEffect.minus)
 						{
 							sum = sum - amount;
 							sasTextSum -= amount;
