@@ -1017,10 +1017,9 @@ namespace ELMStart.DataProcessing
 				string.Format("{0:F2}", qstRate),
 			};
 
-			string command = quitance;
 			object[] args = qstInfo.ToArray<string>();
 
-			return string.Format(command, args);
+			return string.Format(quitance, args);
 		}
 
 		private bool IsQstRelevant()
