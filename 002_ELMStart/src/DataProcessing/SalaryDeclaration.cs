@@ -203,20 +203,20 @@ namespace ELMStart.DataProcessing
               Convert.ToInt32(workplace["MunId"].ToString().Trim());
           cAddressx.MunicipalityIDSpecified = true;
 
-          var cw1 = new CompanyWorkingTimeType();
-          w.CompanyWorkingTime = cw1;
+          var companyWorkingTime = new CompanyWorkingTimeType();
+          w.CompanyWorkingTime = companyWorkingTime;
 
           // A workplace with 0 hours or 0 lessons is declared with 1 instead, so the element
           // always carries a positive value.
           var houresPerWeek = Tools.Cvt2DecimalForm(workplace.Field<decimal>("HourPerWeek"));
           var lessonsPerWeek = workplace.Field<decimal>("LesPerWeek").ToString();
 
-          var wh = new WeeklyHoursAndLessonsType
+          var weeklyHoursAndLessons = new WeeklyHoursAndLessonsType
           {
             WeeklyHours = houresPerWeek > 0 ? houresPerWeek : 1,
             WeeklyLessons = workplace.Field<decimal>("LesPerWeek") == 0 ? "1" : lessonsPerWeek
           };
-          cw1.Item = wh;
+          companyWorkingTime.Item = weeklyHoursAndLessons;
         }
         catch (FormatException fex)
         {
