@@ -407,11 +407,11 @@ namespace ELMStart.DataProcessing
           sd.Company.Staff[i].Particulars.SingleParent = new EmptyType1();
         }
 
-        var ke = Tools.GetKantonAndEx(person["Kt"].ToString());
-        sd.Company.Staff[i].Particulars.ResidenceCanton = ke;
+        var residenceCanton = Tools.GetKantonAndEx(person["Kt"].ToString());
+        sd.Company.Staff[i].Particulars.ResidenceCanton = residenceCanton;
         // A municipality is written only for a residence in a Swiss canton. EX has no municipality
         // id.
-        if (ke != CantonAndEXType.EX)
+        if (residenceCanton != CantonAndEXType.EX)
         {
           sd.Company.Staff[i].Particulars.MunicipalityID = Convert.ToInt32(person["MunId"].ToString());
           sd.Company.Staff[i].Particulars.MunicipalityIDSpecified = true;
@@ -465,13 +465,13 @@ namespace ELMStart.DataProcessing
           Country = Tools.GetCountryFullName(db, person["CtyCode"].ToString())
         };
 
-        ResidenceCategoryType resResi;
+        ResidenceCategoryType residenceCategory;
         // When the permit code cannot be mapped, the Specified flag stays false, so the residence
         // category is left out of the output.
-        if (Tools.GetResidenceCategory(Convert.ToInt32(person["Permit"].ToString()), out resResi))
+        if (Tools.GetResidenceCategory(Convert.ToInt32(person["Permit"].ToString()), out residenceCategory))
         {
           sd.Company.Staff[i].Particulars.ResidenceCategorySpecified = true;
-          sd.Company.Staff[i].Particulars.ResidenceCategory = resResi;
+          sd.Company.Staff[i].Particulars.ResidenceCategory = residenceCategory;
         }
         else
         {
@@ -486,18 +486,18 @@ namespace ELMStart.DataProcessing
         // either case leaves out the working time and the activity rate.
         if (person["HourOrLesson"].ToString() == "1")
         {
-          var wt = Convert.ToDecimal(person["WeeklyHourCalc"].ToString());
-          if (wt > 0)
+          var weeklyHours = Convert.ToDecimal(person["WeeklyHourCalc"].ToString());
+          if (weeklyHours > 0)
           {
-            workingTime = wt;
+            workingTime = weeklyHours;
           }
         }
         else
         {
-          var wt1 = person["WeeklyLessonCalc"].ToString();
-          if (wt1.CompareTo("0") != 0)
+          var weeklyLessons = person["WeeklyLessonCalc"].ToString();
+          if (weeklyLessons.CompareTo("0") != 0)
           {
-            workingTime = wt1;
+            workingTime = weeklyLessons;
           }
         }
 
@@ -508,9 +508,9 @@ namespace ELMStart.DataProcessing
             Item = workingTime
           };
 
-          var aClass = Convert.ToInt32(Tools.GetActivityRateFromResults(db, personId));
+          var activityRate = Convert.ToInt32(Tools.GetActivityRateFromResults(db, personId));
           // An activity rate of 0 from the results is declared as 100.
-          sd.Company.Staff[i].Work.ActivityRate = aClass == 0 ? "100" : aClass.ToString();
+          sd.Company.Staff[i].Work.ActivityRate = activityRate == 0 ? "100" : activityRate.ToString();
         }
 
         sd.Company.Staff[i].Work.EntryDate = Tools.GetCurrentEntryDateByPerson(db, personId);
@@ -582,10 +582,10 @@ namespace ELMStart.DataProcessing
         {
           // The calculator works on one person at a time, so Pid must be set before each Visit.
           qstVisitor.Calculator.Pid = personId;
-          TaxAtSourceSalaryType[] arr = qstVisitor.Visit(filterData);
-          if (arr != null)
+          TaxAtSourceSalaryType[] taxAtSourceSalaries = qstVisitor.Visit(filterData);
+          if (taxAtSourceSalaries != null)
           {
-            sd.Company.Staff[i].TaxAtSourceSalaries = arr;
+            sd.Company.Staff[i].TaxAtSourceSalaries = taxAtSourceSalaries;
           }
           else
           {
