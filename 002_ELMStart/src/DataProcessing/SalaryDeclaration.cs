@@ -606,21 +606,21 @@ namespace ELMStart.DataProcessing
     /// </summary>
     private void DoPayAgreement()
     {
-      PayAgreementType pat;
+      PayAgreementType payAgreement;
 
       // A pay agreement code that does not map leaves Statistic unset.
-      bool b = Tools.GetPayAgreementType
+      bool isMapped = Tools.GetPayAgreementType
 
           (Convert.ToInt32((
 
           from prm in db.Tbl("Prm").AsEnumerable()
-          select prm).First()["PayAgreement"].ToString()), out pat);
+          select prm).First()["PayAgreement"].ToString()), out payAgreement);
 
-      if (b)
+      if (isMapped)
       {
         sd.Company.Statistic = new StatisticType()
         {
-          PayAgreement = pat
+          PayAgreement = payAgreement
         };
       }
     }
