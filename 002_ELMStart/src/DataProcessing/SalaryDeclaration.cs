@@ -378,7 +378,7 @@ namespace ELMStart.DataProcessing
             //test, date employment
             //test, salary value
             if (!Tools.IsPersonEmployedDuringPeriod(db, personId, period) 
-              && Tools.GetSalaryValueForPeriod(db, personId, Program.ELMMain.Prm.GetValue(26000), period.from, period.until)==0)
+              && Tools.GetSalaryValueForPeriod(db, personId, Program.ELMMain.Prm.GetValue(ElmParameter.Sat_HasPostPayment), period.from, period.until)==0)
             {
               p.Elm = false;
               p.Message = MessageTexts.InfoPersonNotActive;
@@ -649,7 +649,7 @@ namespace ELMStart.DataProcessing
           prm0["Zipode"].ToString().Trim() + " " +
           prm0["Town"].ToString().Trim();
 
-      salaryRequest.RequestContext.MonitoringID = Program.ELMMain.Cfg.GetValue(9);
+      salaryRequest.RequestContext.MonitoringID = Program.ELMMain.Cfg.GetValue(ElmCfg.MonitoringId);
       salaryRequest.RequestContext.RequestID = ElmUtils.GetRandomRequestID();
       salaryRequest.RequestContext.LanguageCode = Tools.GetLanguageCode(Program.ELMMain.AppLanguage);
       salaryRequest.RequestContext.TransmissionDate = DateTime.Now;
