@@ -638,14 +638,14 @@ namespace ELMStart.DataProcessing
 
       salaryRequest.RequestContext = new RequestContextType();
 
-      var n = new CompanyNameType();
+      var companyName = new CompanyNameType();
 
-      salaryRequest.RequestContext.CompanyName = n;
-      n.HRRCName = prm0["Name"].ToString().Trim();
+      salaryRequest.RequestContext.CompanyName = companyName;
+      companyName.HRRCName = prm0["Name"].ToString().Trim();
       // Two complementary lines are written: the street, then the ZIP code and town.
-      n.ComplementaryLine = new string[2];
-      n.ComplementaryLine[0] = prm0["Address1"].ToString().Trim();
-      n.ComplementaryLine[1] =
+      companyName.ComplementaryLine = new string[2];
+      companyName.ComplementaryLine[0] = prm0["Address1"].ToString().Trim();
+      companyName.ComplementaryLine[1] =
           prm0["Zipode"].ToString().Trim() + " " +
           prm0["Town"].ToString().Trim();
 
