@@ -575,7 +575,7 @@ namespace ELMStart.DataProcessing
             if (correction == null)
                 return null;
 
-            var correctionType = new List<TaxAtSourceCorrectionType>();
+            var correctionTags = new List<TaxAtSourceCorrectionType>();
 
             foreach (CorrectionRecordGroup group in correction)
             {
@@ -634,7 +634,7 @@ namespace ELMStart.DataProcessing
                     newCommission = Tools.Cvt2DecimalForm(0);
                 }
 
-                correctionType.Add(correctionTag);
+                correctionTags.Add(correctionTag);
 
                 var sumOutQstSalaryTotals = new QstSalaryTotals
                 {
@@ -671,7 +671,7 @@ namespace ELMStart.DataProcessing
                 Totalizer.AddCorrections(newQstSalaryTotals, newCantonData);
             }
 
-            return (correctionType.Count > 0) ? correctionType.ToArray() : null;
+            return (correctionTags.Count > 0) ? correctionTags.ToArray() : null;
         }
 
         public CorrectionConfirmedType[] CorrectionConfirmedTags(CantonData canton, DateTime qstMonth)
