@@ -233,21 +233,21 @@ namespace ELMStart.DataProcessing
             ahvSalary.AccountingTime.until = period.To;
 
             // Parameters
-            ahvSalary.AHVAVSIncome = Tools.Cvt2DecimalForm(Tools.GetSalaryValueForPeriod(this.DB, this.Pid, Program.ELMMain.Prm.GetValue(26001), period.From_Calc, period.To_Calc));
-            ahvSalary.AHVAVSOpen = Tools.Cvt2DecimalForm(Tools.GetSalaryValueForPeriod(this.DB, this.Pid, Program.ELMMain.Prm.GetValue(26002), period.From_Calc, period.To_Calc));
+            ahvSalary.AHVAVSIncome = Tools.Cvt2DecimalForm(Tools.GetSalaryValueForPeriod(this.DB, this.Pid, Program.ELMMain.Prm.GetValue(ElmParameter.Sat_AhvAlv_AhvBase), period.From_Calc, period.To_Calc));
+            ahvSalary.AHVAVSOpen = Tools.Cvt2DecimalForm(Tools.GetSalaryValueForPeriod(this.DB, this.Pid, Program.ELMMain.Prm.GetValue(ElmParameter.Sat_AhvAlv_AhvAllowance), period.From_Calc, period.To_Calc));
             // Optional amounts are only marked as specified when non-zero, so zero values are left
             // out of the XML.
             if (ahvSalary.AHVAVSOpen != decimal.Zero)
             {
                 ahvSalary.AHVAVSOpenSpecified = true;
             }
-            ahvSalary.ALVACIncome = Tools.Cvt2DecimalForm(Tools.GetSalaryValueForPeriod(this.DB, this.Pid, Program.ELMMain.Prm.GetValue(26003), period.From_Calc, period.To_Calc));
-            ahvSalary.ALVZACSIncome = Tools.Cvt2DecimalForm(Tools.GetSalaryValueForPeriod(this.DB, this.Pid, Program.ELMMain.Prm.GetValue(26004), period.From_Calc, period.To_Calc));
+            ahvSalary.ALVACIncome = Tools.Cvt2DecimalForm(Tools.GetSalaryValueForPeriod(this.DB, this.Pid, Program.ELMMain.Prm.GetValue(ElmParameter.Sat_AhvAlv_AlvBase), period.From_Calc, period.To_Calc));
+            ahvSalary.ALVZACSIncome = Tools.Cvt2DecimalForm(Tools.GetSalaryValueForPeriod(this.DB, this.Pid, Program.ELMMain.Prm.GetValue(ElmParameter.Sat_AhvAlv_Alv2Base), period.From_Calc, period.To_Calc));
             if (ahvSalary.ALVZACSIncome != decimal.Zero)
             {
                 ahvSalary.ALVZACSIncomeSpecified = true;
             }
-            ahvSalary.ALVACOpen = Tools.Cvt2DecimalForm(Tools.GetSalaryValueForPeriod(this.DB, this.Pid, Program.ELMMain.Prm.GetValue(26005), period.From_Calc, period.To_Calc));
+            ahvSalary.ALVACOpen = Tools.Cvt2DecimalForm(Tools.GetSalaryValueForPeriod(this.DB, this.Pid, Program.ELMMain.Prm.GetValue(ElmParameter.Sat_AhvAlv_AlvAllowance), period.From_Calc, period.To_Calc));
             if (ahvSalary.ALVACOpen != decimal.Zero)
             {
                 ahvSalary.ALVACOpenSpecified = true;
@@ -317,8 +317,8 @@ namespace ELMStart.DataProcessing
             DefineCalcPeriods();
 
             // Define and Add PostPayment
-            string AHVAVSIncomeSatLists = Program.ELMMain.Prm.GetValue(26001);
-            string AHVAVSOpenSatLists = Program.ELMMain.Prm.GetValue(26002);
+            string AHVAVSIncomeSatLists = Program.ELMMain.Prm.GetValue(ElmParameter.Sat_AhvAlv_AhvBase);
+            string AHVAVSOpenSatLists = Program.ELMMain.Prm.GetValue(ElmParameter.Sat_AhvAlv_AhvAllowance);
             string allSatLists = this.DefinePostPaymentsSalaryTypes(new string[] { AHVAVSIncomeSatLists, AHVAVSOpenSatLists });
             DefinePostPaymentPeriod(allSatLists);
         }

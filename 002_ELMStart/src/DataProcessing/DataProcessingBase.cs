@@ -130,7 +130,7 @@ namespace ELMStart.DataProcessing
             }
             // Nothing is added when the full-year total in the 26000 list is not positive, or when
             // nothing in satList was paid before the first period.
-            if (Tools.GetSalaryValueForPeriod(this.DB, this.Pid, Program.ELMMain.Prm.GetValue(26000), Program.ELMMain.YearStart, Program.ELMMain.YearEnd) <= decimal.Zero ||
+            if (Tools.GetSalaryValueForPeriod(this.DB, this.Pid, Program.ELMMain.Prm.GetValue(ElmParameter.Sat_HasPostPayment), Program.ELMMain.YearStart, Program.ELMMain.YearEnd) <= decimal.Zero ||
                 Tools.GetSalaryValueForPeriod(this.DB, this.Pid, satList, fromCalc, toCalc) == decimal.Zero)
             {
                 return;

@@ -19,7 +19,7 @@ namespace ELMStart.DataProcessing
         /// Parameter ID used by DefinePostPaymentPeriod. A back-pay period is added only when the
         /// salary types under this parameter sum to more than zero over the whole year.
         /// </summary>
-        private const int CompareSalaryParamId = 26000;
+        private const int CompareSalaryParamId = ElmParameter.Sat_HasPostPayment;
 
         /// <summary>
         /// Collects sums as each period is processed. DoTotals, DoInstitutions and DoJobs read from

@@ -158,7 +158,7 @@ namespace ELMStart.DataProcessing
             {
                 //Salary was paid -> 13th salary
                 InsurancePeriod insurance = new InsurancePeriod();
-                if (Tools.GetSalaryValueForPeriod(DB, Pid, Program.ELMMain.Prm.GetValue(26000), Program.ELMMain.YearStart, Program.ELMMain.YearEnd) > 0)
+                if (Tools.GetSalaryValueForPeriod(DB, Pid, Program.ELMMain.Prm.GetValue(ElmParameter.Sat_HasPostPayment), Program.ELMMain.YearStart, Program.ELMMain.YearEnd) > 0)
                 {
                     List<DateTime> entryDates2 = Tools.GetEntryDatesForPeriod(DB, Pid, dateFrom.AddYears(-1), dateTo.AddYears(-1));
                     List<DateTime> exitDates2 = Tools.GetExitDatesForPeriod(DB, Pid, dateFrom.AddYears(-1), dateTo.AddYears(-1));
@@ -243,7 +243,7 @@ namespace ELMStart.DataProcessing
         /// </summary>
         private dynamic SetWorkHours(dynamic salary, InsurancePeriod period)
         {
-            List<string> saStr = Program.ELMMain.Prm.GetValue(26017).Split(',').ToList<string>();
+            List<string> saStr = Program.ELMMain.Prm.GetValue(ElmParameter.Sat_Statistics_AmountHours).Split(',').ToList<string>();
             List<int> workHoursSources = new List<int>();
             foreach (string str in saStr)
             {
@@ -260,7 +260,7 @@ namespace ELMStart.DataProcessing
 
         private dynamic SetWorkLessons(dynamic salary, InsurancePeriod period)
         {
-            List<string> saStr = Program.ELMMain.Prm.GetValue(26018).Split(',').ToList<string>();
+            List<string> saStr = Program.ELMMain.Prm.GetValue(ElmParameter.Sat_Statistics_AmountLessons).Split(',').ToList<string>();
             List<int> lessonsSources = new List<int>();
             foreach (string str in saStr)
             {

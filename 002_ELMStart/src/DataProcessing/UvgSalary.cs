@@ -131,11 +131,11 @@ namespace ELMStart.DataProcessing
 
             // Amounts are summed over the calculation range (From_Calc to To_Calc), which can
             // differ from the reported accounting period From to To.
-            decimal valueGross = Tools.GetSalaryValueForPeriod(DB, Pid, Program.ELMMain.Prm.GetValue(26008), period.From_Calc, period.To_Calc);
+            decimal valueGross = Tools.GetSalaryValueForPeriod(DB, Pid, Program.ELMMain.Prm.GetValue(ElmParameter.Sat_Uvg_GrossIncome), period.From_Calc, period.To_Calc);
             uvgLaaSal.UVGLAAGrossSalary = Tools.Cvt2DecimalForm(valueGross);
-            decimal valueBase = Tools.GetSalaryValueForPeriod(DB, Pid, Program.ELMMain.Prm.GetValue(26009), period.From_Calc, period.To_Calc);
+            decimal valueBase = Tools.GetSalaryValueForPeriod(DB, Pid, Program.ELMMain.Prm.GetValue(ElmParameter.Sat_Uvg_Base), period.From_Calc, period.To_Calc);
             uvgLaaSal.UVGLAABaseSalary = Tools.Cvt2DecimalForm(valueBase);
-            decimal valueContr = Tools.GetSalaryValueForPeriod(DB, Pid, Program.ELMMain.Prm.GetValue(26010), period.From_Calc, period.To_Calc);
+            decimal valueContr = Tools.GetSalaryValueForPeriod(DB, Pid, Program.ELMMain.Prm.GetValue(ElmParameter.Sat_Uvg_Salary), period.From_Calc, period.To_Calc);
             uvgLaaSal.UVGLAAContributorySalary = Tools.Cvt2DecimalForm(valueContr);
 
             var person = Tools.GetPerson(DB, Pid);
@@ -178,9 +178,9 @@ namespace ELMStart.DataProcessing
             string[] types = new string[3];
             // These three salary types must match the ones summed per period in DoOnePeriod, so
             // post payments for the same amounts are caught.
-            types[0] = Program.ELMMain.Prm.GetValue(26009); //base salary
-            types[1] = Program.ELMMain.Prm.GetValue(26008); //gross
-            types[2] = Program.ELMMain.Prm.GetValue(26010); //contrSalary
+            types[0] = Program.ELMMain.Prm.GetValue(ElmParameter.Sat_Uvg_Base); //base salary
+            types[1] = Program.ELMMain.Prm.GetValue(ElmParameter.Sat_Uvg_GrossIncome); //gross
+            types[2] = Program.ELMMain.Prm.GetValue(ElmParameter.Sat_Uvg_Salary); //contrSalary
 
             var nachzahlungValuesInternal = DefinePostPaymentsSalaryTypes(types);
             DefinePostPaymentPeriod(nachzahlungValuesInternal);

@@ -91,7 +91,7 @@ namespace ELMStart.DataProcessing
             uvgzSalary.AccountingTime = new TimePeriodType { from = period.From, until = period.To };
             uvgzSalary.UVGZLAACCode = period.InsuranceCode;
             // UVGZ ==> BaseSalary=Lohnpositionen (26011)
-            uvgzSalary.UVGZLAACBaseSalary =  Tools.Cvt2DecimalForm(Tools.GetSalaryValueForPeriod(DB, Pid, Program.ELMMain.Prm.GetValue(26011), period.From_Calc, period.To_Calc));
+            uvgzSalary.UVGZLAACBaseSalary =  Tools.Cvt2DecimalForm(Tools.GetSalaryValueForPeriod(DB, Pid, Program.ELMMain.Prm.GetValue(ElmParameter.Sat_Uvgz_GrossIncome), period.From_Calc, period.To_Calc));
 
             // Only insured codes get a contributory salary from the type-specific parameter key. A
             // deduction code the key mapping does not know leaves the contributory salary unset
@@ -155,11 +155,11 @@ namespace ELMStart.DataProcessing
                 string[] SalaryTypes = new string[1];
                 if (uvgzType == UvgzType.UVGZ1)
                 {
-                    SalaryTypes[0] = Program.ELMMain.Prm.GetValue(26012);
+                    SalaryTypes[0] = Program.ELMMain.Prm.GetValue(ElmParameter.Sat_Uvgz_Uvgz1Salary);
                 }
                 else
                 {
-                    SalaryTypes[0] = Program.ELMMain.Prm.GetValue(26013);
+                    SalaryTypes[0] = Program.ELMMain.Prm.GetValue(ElmParameter.Sat_Uvgz_Uvgz2Salary);
                 }
                 DefinePostPaymentPeriod(DefinePostPaymentsSalaryTypes(SalaryTypes));
 
@@ -235,7 +235,7 @@ namespace ELMStart.DataProcessing
                 InsurancePeriods.Count == 0 ? Program.ELMMain.YearEnd : InsurancePeriods.First().From_Calc.AddDays(-1);
 
             // Pruefung ob Lohnzahlung vorhanden 
-            decimal Ahv_Base = Tools.GetSalaryValueForPeriod(DB, Pid, Program.ELMMain.Prm.GetValue(26000),
+            decimal Ahv_Base = Tools.GetSalaryValueForPeriod(DB, Pid, Program.ELMMain.Prm.GetValue(ElmParameter.Sat_HasPostPayment),
                                 Program.ELMMain.YearStart, Program.ELMMain.YearEnd);
             // A back payment period is added only if the employee has any AHV base salary this
             // year and a back payment salary type was booked in the window.
@@ -310,14 +310,14 @@ namespace ELMStart.DataProcessing
         {
             switch (period.DeductionCode)
             {
-                case "UVGZ11": return Program.ELMMain.Prm.GetValue(26012);
-                case "UVGZ12": return Program.ELMMain.Prm.GetValue(26013);
+                case "UVGZ11": return Program.ELMMain.Prm.GetValue(ElmParameter.Sat_Uvgz_Uvgz1Salary);
+                case "UVGZ12": return Program.ELMMain.Prm.GetValue(ElmParameter.Sat_Uvgz_Uvgz2Salary);
 
-                case "LAAC11": return Program.ELMMain.Prm.GetValue(26012);
-                case "LAAC12": return Program.ELMMain.Prm.GetValue(26013);
+                case "LAAC11": return Program.ELMMain.Prm.GetValue(ElmParameter.Sat_Uvgz_Uvgz1Salary);
+                case "LAAC12": return Program.ELMMain.Prm.GetValue(ElmParameter.Sat_Uvgz_Uvgz2Salary);
 
-                case "LAINFS11": return Program.ELMMain.Prm.GetValue(26012);
-                case "LAINFS12": return Program.ELMMain.Prm.GetValue(26013);
+                case "LAINFS11": return Program.ELMMain.Prm.GetValue(ElmParameter.Sat_Uvgz_Uvgz1Salary);
+                case "LAINFS12": return Program.ELMMain.Prm.GetValue(ElmParameter.Sat_Uvgz_Uvgz2Salary);
                 
                 default: return string.Empty;
             }
