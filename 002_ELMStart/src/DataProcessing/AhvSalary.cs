@@ -1,5 +1,6 @@
 using ELMStart.DataProcessing.Totals;
 using ELMStart.ELM;
+using ELMStart.Enum;
 using ELMStart.Helper;
 using ELMStart.Model;
 using ELMStart.Properties;
@@ -265,7 +266,7 @@ namespace ELMStart.DataProcessing
             // Sequence of events: sequence of the persdedinsu
             foreach (DataRow dr in FilterPersonDeductions)
             {
-                if (dr.Field<string>("Type") != Convert.ToString(1))
+                if (dr.Field<string>("Type") != Convert.ToString((int)InstiTypeEnum.Fugzs))
                 {
 
                     // Init periodArray
@@ -330,7 +331,7 @@ namespace ELMStart.DataProcessing
         private DateTime GetRetirementDate(string deductionCode)
         {
             DataRow pr = Tools.GetPerson(DB, Pid);
-            bool isMale = pr["Gender"].ToString() == Convert.ToString(1001);
+            bool isMale = pr["Gender"].ToString() == Convert.ToString((int)PersonGenderEnum.MALE);
             DateTime dateOfBirth = Convert.ToDateTime(pr["Birthday"].ToString());
             DataRow dr = Tools.GetDeduction(DB, deductionCode);
             int retirementAge = 0;

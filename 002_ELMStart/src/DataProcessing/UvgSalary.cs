@@ -1,4 +1,5 @@
 using ELMStart.ELM;
+using ELMStart.Enum;
 using ELMStart.Helper;
 using ELMStart.Model;
 using ELMStart.DataProcessing.Totals;
@@ -141,7 +142,7 @@ namespace ELMStart.DataProcessing
             var person = Tools.GetPerson(DB, Pid);
             // Gender is compared as text against the code 1001; any other value, including an
             // empty one, counts as not male.
-            bool isMale = person["Gender"].ToString() == Convert.ToString(1001);
+            bool isMale = person["Gender"].ToString() == Convert.ToString((int)PersonGenderEnum.MALE);
 
             if (IsInsured(period.InsuranceCode))
             {

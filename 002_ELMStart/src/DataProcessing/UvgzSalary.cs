@@ -3,6 +3,7 @@ using System.Linq;
 namespace ELMStart.DataProcessing
 {
     using ELM;
+    using ELMStart.Enum;
     using Helper;
     using Model;
     using System;
@@ -108,7 +109,7 @@ namespace ELMStart.DataProcessing
                 uvgzSalary.UVGZLAACContributorySalary = Tools.Cvt2DecimalForm(0m);
             }
             // Geschlecht
-            int sex = Tools.GetPerson(DB, Pid).Field<string>("Gender") == Convert.ToString(1001) ?  1001 : 1002;
+            int sex = Tools.GetPerson(DB, Pid).Field<string>("Gender") == Convert.ToString((int)PersonGenderEnum.MALE) ?  (int)PersonGenderEnum.MALE : (int)PersonGenderEnum.FEMALE;
 
             totals.AddTotals(uvgzSalary, period.DeductionCode, sex);
             NumberOfSalaryTags++;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ELMStart.DataProcessing.Totals.Base;
+using ELMStart.Enum;
 using ELMStart.Helper;
 
 namespace ELMStart.DataProcessing.Totals
@@ -81,7 +82,7 @@ namespace ELMStart.DataProcessing.Totals
 
         private void _SetMaleFemaleSalary(ref GenericCategoryTotalType CategoryTotal, decimal ContributorySalary, int Gender)
         {
-            if (Gender == 1001)
+            if (Gender == (int)PersonGenderEnum.MALE)
                 CategoryTotal.MaleTotal += Tools.Cvt2DecimalForm(ContributorySalary);
             else
                 CategoryTotal.FemaleTotal += Tools.Cvt2DecimalForm(ContributorySalary);
