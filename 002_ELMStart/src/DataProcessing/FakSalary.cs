@@ -109,13 +109,13 @@ namespace ELMStart.DataProcessing
 
             NumberOfSalaryTags ++;
             FAKCAFSalaryType fakSalary = new FAKCAFSalaryType();
-            DataRow fpd = Tools.GetInstitutionFromDeduction(DB, period.DeductionCode);
-            fakSalary.institutionIDRef = Tools.BuildID(fpd["VersNum"].ToString());
+            DataRow institutionRow = Tools.GetInstitutionFromDeduction(DB, period.DeductionCode);
+            fakSalary.institutionIDRef = Tools.BuildID(institutionRow["VersNum"].ToString());
             fakSalary.FAKCAFPeriod = new TimePeriodType();
             fakSalary.FAKCAFPeriod.from = period.From;
             fakSalary.FAKCAFPeriod.until = period.To;
             // The workplace canton is read from the institution row, not from period.Canton.
-            fakSalary.FAKCAFWorkplaceCanton = Tools.GetKantonAndEx(fpd.Field<string>("KtFak"));
+            fakSalary.FAKCAFWorkplaceCanton = Tools.GetKantonAndEx(institutionRow.Field<string>("KtFak"));
             fakSalary.FAKCAFContributorySalary = value_Pay;
             decimal value_Supp = Tools.Cvt2DecimalForm(Tools.GetSalaryValueForPeriod(DB, this.Pid, Program.ELMMain.Prm.GetValue((int)ElmParamIdEnum.FAK_Lohn2SalaryTypes), period.From_Calc, period.To_Calc));
             if (value_Supp != 0)

@@ -122,9 +122,9 @@ namespace ELMStart.DataProcessing
             // reach the company totals.
             ++NumberOfSalaryTags;
             UVGLAASalaryType uvgLaaSal = new UVGLAASalaryType();
-            var deduction = Tools.GetInstitutionFromDeduction(DB, period.DeductionCode);
+            var institution = Tools.GetInstitutionFromDeduction(DB, period.DeductionCode);
 
-            uvgLaaSal.institutionIDRef = Tools.BuildID(deduction["CodeDescDe"].ToString());
+            uvgLaaSal.institutionIDRef = Tools.BuildID(institution["CodeDescDe"].ToString());
             uvgLaaSal.AccountingTime = new TimePeriodType();
             uvgLaaSal.AccountingTime.from = period.From;
             uvgLaaSal.AccountingTime.until = period.To;

@@ -87,8 +87,8 @@ namespace ELMStart.DataProcessing
         protected override void DoOnePeriod(int rowCnt, InsurancePeriod period, int periodCounter)
         {
             UVGZLAACSalaryType uvgzSalary = new UVGZLAACSalaryType();
-            DataRow Institut = Tools.GetInstitutionFromDeduction(DB, period.DeductionCode);
-            uvgzSalary.institutionIDRef = Tools.BuildID(Institut["CodeDescDe"].ToString());
+            DataRow institution = Tools.GetInstitutionFromDeduction(DB, period.DeductionCode);
+            uvgzSalary.institutionIDRef = Tools.BuildID(institution["CodeDescDe"].ToString());
             uvgzSalary.AccountingTime = new TimePeriodType { from = period.From, until = period.To };
             uvgzSalary.UVGZLAACCode = period.InsuranceCode;
             // UVGZ ==> BaseSalary=Lohnpositionen (26011)
