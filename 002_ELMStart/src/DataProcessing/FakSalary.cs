@@ -55,7 +55,7 @@ namespace ELMStart.DataProcessing
             {
                 // If no period produced a salary tag, the array is dropped and the employee gets
                 // no FAK element. Otherwise, slots of periods without pay stay null.
-                uint saveSalaryTotal = this.NumberOfSalaryTags;
+                uint savedSalaryTagCount = this.NumberOfSalaryTags;
                 SD.Company.Staff[rowCnt].FAKCAFSalaries = new FAKCAFSalaryType[InsurancePeriods.Count];
                 int cnt = 0;
 
@@ -64,7 +64,7 @@ namespace ELMStart.DataProcessing
                     DoOnePeriod(rowCnt, period, cnt);
                     cnt = ++ cnt;
                 }
-                if (saveSalaryTotal == this.NumberOfSalaryTags)
+                if (savedSalaryTagCount == this.NumberOfSalaryTags)
                     SD.Company.Staff[rowCnt].FAKCAFSalaries = null;
             }
         } // Do
@@ -219,11 +219,11 @@ namespace ELMStart.DataProcessing
                     if (cnt > 1 && string.Compare(canton, saveCanton) != 0)
                     {
 
-                        InsurancePeriod xPeriod = new InsurancePeriod();
-                        xPeriod.From = dtSaveFrom;
-                        xPeriod.To = dtSaveTo;
-                        xPeriod.Canton = saveCanton;
-                        this.workplacePeriods.Add(xPeriod);
+                        InsurancePeriod workplacePeriod = new InsurancePeriod();
+                        workplacePeriod.From = dtSaveFrom;
+                        workplacePeriod.To = dtSaveTo;
+                        workplacePeriod.Canton = saveCanton;
+                        this.workplacePeriods.Add(workplacePeriod);
                         dtSaveFrom = DateTime.MinValue;
                     } // if canton has changed ...
 
@@ -243,11 +243,11 @@ namespace ELMStart.DataProcessing
             {
                 // The last open stretch is closed here, because the loop closes a stretch only
                 // when the canton changes.
-                InsurancePeriod zPeriod = new InsurancePeriod();
-                zPeriod.From = dtSaveFrom;
-                zPeriod.To = dtSaveTo;
-                zPeriod.Canton = saveCanton;
-                this.workplacePeriods.Add(zPeriod);
+                InsurancePeriod workplacePeriod = new InsurancePeriod();
+                workplacePeriod.From = dtSaveFrom;
+                workplacePeriod.To = dtSaveTo;
+                workplacePeriod.Canton = saveCanton;
+                this.workplacePeriods.Add(workplacePeriod);
             } // if
         } // DefineWorkplacePeriods
         #endregion private
