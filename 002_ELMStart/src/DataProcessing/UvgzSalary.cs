@@ -130,21 +130,21 @@ namespace ELMStart.DataProcessing
                 // InsurancePeriods serves as the working list for the current type. The periods
                 // collected so far stay in resultList.
                 InsurancePeriods.Clear();
-                foreach (DataRow myDeductions in FilterPersonDeductions)
+                foreach (DataRow deductionRow in FilterPersonDeductions)
                 {
                     InsurancePeriod insurancePeriod = PeriodHdlr.DefinePeriodInsurance(
-                        Tools.GetRowDateMax(myDeductions, "ValidFrom"),
-                        Tools.GetRowDateMax(myDeductions, "ValidTo"),
+                        Tools.GetRowDateMax(deductionRow, "ValidFrom"),
+                        Tools.GetRowDateMax(deductionRow, "ValidTo"),
                         AdjustPeriodsToTransmitterYear: true);
 
                     if (insurancePeriod != null)
                     {
-                        insurancePeriod.DeductionCode = myDeductions.Field<string>("Code");
+                        insurancePeriod.DeductionCode = deductionRow.Field<string>("Code");
                         // Unknown deduction codes map to UVGZ1, so they end up among the UVGZ1
                         // periods.
                         if (MapDeductionCodeToUvgzType(insurancePeriod.DeductionCode) == uvgzType)
                         {
-                            insurancePeriod.InsuranceCode = myDeductions.Field<string>("InCode");
+                            insurancePeriod.InsuranceCode = deductionRow.Field<string>("InCode");
                             InsurancePeriods.Add(insurancePeriod);
                         }
                     }
@@ -153,16 +153,16 @@ namespace ELMStart.DataProcessing
                 // final pass only extends the last period of each code to the year end.
                 finalTreatment = false;
                 DefineCalcPeriods();
-                string[] SalaryTypes = new string[1];
+                string[] salaryTypes = new string[1];
                 if (uvgzType == UvgzType.UVGZ1)
                 {
-                    SalaryTypes[0] = Program.ELMMain.Prm.GetValue(ElmParameter.Sat_Uvgz_Uvgz1Salary);
+                    salaryTypes[0] = Program.ELMMain.Prm.GetValue(ElmParameter.Sat_Uvgz_Uvgz1Salary);
                 }
                 else
                 {
-                    SalaryTypes[0] = Program.ELMMain.Prm.GetValue(ElmParameter.Sat_Uvgz_Uvgz2Salary);
+                    salaryTypes[0] = Program.ELMMain.Prm.GetValue(ElmParameter.Sat_Uvgz_Uvgz2Salary);
                 }
-                DefinePostPaymentPeriod(DefinePostPaymentsSalaryTypes(SalaryTypes));
+                DefinePostPaymentPeriod(DefinePostPaymentsSalaryTypes(salaryTypes));
 
                 foreach (InsurancePeriod period in InsurancePeriods)
                 {
