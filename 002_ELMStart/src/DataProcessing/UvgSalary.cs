@@ -166,8 +166,8 @@ namespace ELMStart.DataProcessing
                 var per = PeriodHdlr.DefinePeriodInsurance(start, end, true);
                 if (per != null)
                 {
-                    per.InsuranceCode = row.Field<string>("InCode"); ;
-                    per.DeductionCode = row.Field<string>("Code"); ;
+                    per.InsuranceCode = row.Field<string>("InCode");
+                    per.DeductionCode = row.Field<string>("Code");
                     InsurancePeriods.Add(per);
                 }
             }
@@ -183,8 +183,7 @@ namespace ELMStart.DataProcessing
             types[1] = Program.ELMMain.Prm.GetValue(ElmParameter.Sat_Uvg_GrossIncome); //gross
             types[2] = Program.ELMMain.Prm.GetValue(ElmParameter.Sat_Uvg_Salary); //contrSalary
 
-            var nachzahlungValuesInternal = DefinePostPaymentsSalaryTypes(types);
-            DefinePostPaymentPeriod(nachzahlungValuesInternal);
+            DefinePostPaymentPeriod(DefinePostPaymentsSalaryTypes(types));
         }
         #endregion
     }

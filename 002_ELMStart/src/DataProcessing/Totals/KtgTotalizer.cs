@@ -71,7 +71,7 @@ namespace ELMStart.DataProcessing.Totals
             {
                 total = new GenericCategoryTotalType();
                 total.MaleTotal = Tools.Cvt2DecimalForm(0);
-                total.FemaleTotal = Tools.Cvt2DecimalForm(0); ;
+                total.FemaleTotal = Tools.Cvt2DecimalForm(0);
                 total.CategoryCode = CategoryCode;
                 _SetMaleFemaleSalary(ref total, ContributorySalary, Gender);
                 CategoryList.Add(total);
