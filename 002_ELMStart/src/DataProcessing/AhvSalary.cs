@@ -61,16 +61,16 @@ namespace ELMStart.DataProcessing
         public void DoAHVASVEinAustritte(int rowCnt, string pid)
         {
             // Any other language value leaves the label null for the totals.
-            string sDesAHV = null;
+            string ahvDeductionCode = null;
             switch (Program.ELMMain.AppLanguage)
             {
                 case Language.DE:
-                    sDesAHV = "AHV";
+                    ahvDeductionCode = "AHV";
                     break;
 
                 case Language.FR:
                 case Language.IT:
-                    sDesAHV = "AVS";
+                    ahvDeductionCode = "AVS";
                     break;
             }
 
@@ -119,7 +119,7 @@ namespace ELMStart.DataProcessing
                         AHVAVSIncome = Tools.Cvt2DecimalForm(decimal.Zero),
                         ALVACIncome = Tools.Cvt2DecimalForm(decimal.Zero),
                     };
-                    this.totals.AddTotals(ahvSalary, sDesAHV);
+                    this.totals.AddTotals(ahvSalary, ahvDeductionCode);
                     ahvSalaryList.Add(ahvSalary);
                 }
             }
@@ -153,7 +153,7 @@ namespace ELMStart.DataProcessing
                 {
                     ahvSalary.AccountingTime.until = entryDate;
                 }
-                this.totals.AddTotals(ahvSalary, sDesAHV);
+                this.totals.AddTotals(ahvSalary, ahvDeductionCode);
                 ahvSalaryList.Add(ahvSalary);
             }
             else if (exitDates.Count > 0)
@@ -177,7 +177,7 @@ namespace ELMStart.DataProcessing
                     AHVAVSIncome = Tools.Cvt2DecimalForm(decimal.Zero),
                     ALVACIncome = Tools.Cvt2DecimalForm(decimal.Zero),
                 };
-                this.totals.AddTotals(ahvSalary, sDesAHV);
+                this.totals.AddTotals(ahvSalary, ahvDeductionCode);
                 ahvSalaryList.Add(ahvSalary);
             }
 
@@ -273,11 +273,11 @@ namespace ELMStart.DataProcessing
                     InsurancePeriod insurancePeriod = PeriodHdlr.DefinePeriodInsurance(Tools.GetRowDateMax(dr, "ValidFrom"), Tools.GetRowDateMax(dr, "ValidTo"), true);
                     if (insurancePeriod != null)
                     {
-                        string Code = dr.Field<string>("Code");
-                        string InCode = dr.Field<string>("InCode");
+                        string deductionCode = dr.Field<string>("Code");
+                        string insuranceCode = dr.Field<string>("InCode");
 
                         // Retirement-data of the AHV period: Retirement date set on the valid-to date
-                        DateTime dtRetTo = this.GetRetirementDate(Code);
+                        DateTime dtRetTo = this.GetRetirementDate(deductionCode);
 
                         // An AHV period is split at retirement only when the retirement date falls
                         // strictly inside it. Example: a period from 2020-01-01 to 2020-12-31 with
@@ -289,8 +289,8 @@ namespace ELMStart.DataProcessing
                             InsurancePeriod ahvInsurancePeriod = new InsurancePeriod();
                             ahvInsurancePeriod.From = insurancePeriod.From;
                             ahvInsurancePeriod.To = new DateTime(dtRetTo.Year, dtRetTo.Month, DateTime.DaysInMonth(dtRetTo.Year, dtRetTo.Month));
-                            ahvInsurancePeriod.InsuranceCode = InCode;
-                            ahvInsurancePeriod.DeductionCode = Code;
+                            ahvInsurancePeriod.InsuranceCode = insuranceCode;
+                            ahvInsurancePeriod.DeductionCode = deductionCode;
                             InsurancePeriods.Add(ahvInsurancePeriod);
 
                             // Check if there is another period after the retiremend date
@@ -307,8 +307,8 @@ namespace ELMStart.DataProcessing
                         }
 
                         // Save period
-                        insurancePeriod.InsuranceCode = InCode;
-                        insurancePeriod.DeductionCode = Code;
+                        insurancePeriod.InsuranceCode = insuranceCode;
+                        insurancePeriod.DeductionCode = deductionCode;
                         InsurancePeriods.Add(insurancePeriod);
                     }
                 }
