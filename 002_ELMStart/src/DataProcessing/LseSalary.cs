@@ -160,12 +160,12 @@ namespace ELMStart.DataProcessing
                 InsurancePeriod insurance = new InsurancePeriod();
                 if (Tools.GetSalaryValueForPeriod(DB, Pid, Program.ELMMain.Prm.GetValue(ElmParameter.Sat_HasPostPayment), Program.ELMMain.YearStart, Program.ELMMain.YearEnd) > 0)
                 {
-                    List<DateTime> entryDates2 = Tools.GetEntryDatesForPeriod(DB, Pid, dateFrom.AddYears(-1), dateTo.AddYears(-1));
-                    List<DateTime> exitDates2 = Tools.GetExitDatesForPeriod(DB, Pid, dateFrom.AddYears(-1), dateTo.AddYears(-1));
+                    List<DateTime> previousYearEntryDates = Tools.GetEntryDatesForPeriod(DB, Pid, dateFrom.AddYears(-1), dateTo.AddYears(-1));
+                    List<DateTime> previousYearExitDates = Tools.GetExitDatesForPeriod(DB, Pid, dateFrom.AddYears(-1), dateTo.AddYears(-1));
 
-                    if (entryDates2.Count > 0)
+                    if (previousYearEntryDates.Count > 0)
                     {
-                        insurance.From = entryDates2.Min();
+                        insurance.From = previousYearEntryDates.Min();
                     }
                     else
                     {
@@ -174,7 +174,7 @@ namespace ELMStart.DataProcessing
                         insurance.From = Program.ELMMain.YearStart.AddYears(-1);
                     }
                     // With no exit last year, the period ends at the end of the previous year.
-                    insurance.To = exitDates2.Count > 0 ? exitDates2.Max() : Program.ELMMain.YearStart.AddDays(-1);
+                    insurance.To = previousYearExitDates.Count > 0 ? previousYearExitDates.Max() : Program.ELMMain.YearStart.AddDays(-1);
                     insurance.From_Calc = Program.ELMMain.YearStart;
                     insurance.To_Calc = Program.ELMMain.YearEnd;
                 }
@@ -439,23 +439,23 @@ namespace ELMStart.DataProcessing
 
             foreach (DataRow rowSat in rowsSat)
             {
-                var Res = DB.Tbl("Res").AsEnumerable()
+                var resultRows = DB.Tbl("Res").AsEnumerable()
                     .Where(p => p.Field<string>("Pid") == Pid)
                     .Where(p => p.Field<int>("SatId") == Convert.ToInt32(rowSat["Id"].ToString()))
                     .Where(p => p.Field<int>("PrdId") >= minPeriod)
                     .Where(p => p.Field<int>("PrdId") <= maxPeriod);
 
-                foreach (DataRow rowRes in Res)
+                foreach (DataRow rowRes in resultRows)
                 {
                     reportValue = rowRes.Field<decimal>("Result");
-                    int multiply = Convert.ToInt32(rowRes.Field<string>("SatEffect"));
-                    if (multiply == (int)SalEffect.plus)
+                    int satEffect = Convert.ToInt32(rowRes.Field<string>("SatEffect"));
+                    if (satEffect == (int)SalEffect.plus)
                     {
                         statisticNumberTotal += reportValue;
                     }
                     else
                     {
-                        if (multiply == (int)SalEffect.minus)
+                        if (satEffect == (int)SalEffect.minus)
                         {
                             statisticNumberTotal -= reportValue;
                         }
