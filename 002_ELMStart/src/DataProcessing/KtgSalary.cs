@@ -158,8 +158,8 @@ namespace ELMStart.DataProcessing
         protected override void DoOnePeriod(int rowCnt, InsurancePeriod period, int periodCounter)
         {
             KTGAMCSalaryType ktgSalary = new KTGAMCSalaryType();
-            DataRow ktgRow = Tools.GetInstitutionFromDeduction(DB, period.DeductionCode);
-            ktgSalary.institutionIDRef = Tools.BuildID(ktgRow["CodeDescDe"].ToString());
+            DataRow institutionRow = Tools.GetInstitutionFromDeduction(DB, period.DeductionCode);
+            ktgSalary.institutionIDRef = Tools.BuildID(institutionRow["CodeDescDe"].ToString());
             ktgSalary.AccountingTime = new TimePeriodType();
             ktgSalary.AccountingTime.from = period.From;
             ktgSalary.AccountingTime.until = period.To;
