@@ -204,12 +204,12 @@ namespace ELMStart.ELM
                 string[] lines = File.ReadAllLines(fileName);
                 if (lines.GetLength(0) > 0)
                 {
-                    this.Prm.SetValue(26017, lines[0]);
+                    this.Prm.SetValue(ElmParameter.Sat_Statistics_AmountHours, lines[0]);
                 }
 
                 if (lines.GetLength(0) > 1)
                 {
-                    this.Prm.SetValue(26018, lines[1]);
+                    this.Prm.SetValue(ElmParameter.Sat_Statistics_AmountLessons, lines[1]);
                 }
 
                 File.Delete(fileName);
@@ -333,7 +333,7 @@ namespace ELMStart.ELM
                 bool useCfgPath = this.OutputFolder == null;
                 bool noData = this.Transm.MakePdfNoGui(request, this.OutputFolder);
 
-                if ((noData) && useCfgPath && (!Directory.Exists(Program.ELMMain.Cfg.GetValue(21)) || Directory.GetFiles(Program.ELMMain.Cfg.GetValue(21), "*.pdf").Length == 0))
+                if ((noData) && useCfgPath && (!Directory.Exists(Program.ELMMain.Cfg.GetValue(ElmCfg.ReportPath)) || Directory.GetFiles(Program.ELMMain.Cfg.GetValue(ElmCfg.ReportPath), "*.pdf").Length == 0))
                 {
                     MessageBox.Show(Properties.Strings.txtNoData, Properties.Strings.txtInfo, MessageBoxButtons.OK, MessageBoxIcon.Information);
                 }
