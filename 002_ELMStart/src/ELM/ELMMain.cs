@@ -231,11 +231,7 @@ namespace ELMStart.ELM
         /// </summary>
         private void RunElmWithoutGui()
         {
-            SalaryDeclaration sd;
-            FilterData filter;
-            DeclareSalaryRequest request;
-
-            filter = new FilterData();
+            FilterData filter = new FilterData();
             // Reads the report type through Program.ELMMain instead of this, so the two have to be
             // the same instance.
             switch (Program.ELMMain.ReportType)
@@ -314,8 +310,8 @@ namespace ELMStart.ELM
                 filter.PersList.AddPerson(person);
             }
 
-            sd = new SalaryDeclaration();
-            request = sd.DoSwissdec(filter);
+            SalaryDeclaration sd = new SalaryDeclaration();
+            DeclareSalaryRequest request = sd.DoSwissdec(filter);
 
             // The current paths are saved so they can be put back after the run has used the
             // listen folder for both request and response.
@@ -340,7 +336,7 @@ namespace ELMStart.ELM
             }
             catch (System.Xml.Schema.XmlSchemaValidationException xmlEx)
             {
-                MessageBox.Show(xmlEx.Message.ToString(), Properties.Strings.txtError, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(xmlEx.Message, Properties.Strings.txtError, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
 
             // Not in a finally block, so any exception other than schema validation skips
