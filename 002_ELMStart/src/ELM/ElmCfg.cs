@@ -156,8 +156,8 @@ namespace ELMStart.ELM
 
         public string GetRefAppUrl()
         {
-            if (Program.ELMMain.Cfg.GetIsTestServer()) {return RefAppURL.ToString();}
-            else { return UploadEivURL.ToString(); }
+            if (Program.ELMMain.Cfg.GetIsTestServer()) {return RefAppURL;}
+            else { return UploadEivURL; }
         }
 
         public string GetEndpointAddress()
