@@ -30,7 +30,7 @@ namespace ELMStart.Model {
         {
             Elm = true; // default "enabled"
             _StateIcon = ELMStart.Properties.Resources.ok;
-            _State = 0;
+            _State = States.Ready;
 
             Pid = string.Empty;
             Name = string.Empty;
@@ -88,13 +88,13 @@ namespace ELMStart.Model {
             _State = state;
             switch (state)
             {
-                case 0:
+                case States.Ready:
                     _SetStateIcon(ELMStart.Properties.Resources.ok);
                     break;
-                case 1:
+                case States.Valid:
                     _SetStateIcon(ELMStart.Properties.Resources.info);
                     break;
-                case 2:
+                case States.Invalid:
                     _SetStateIcon(ELMStart.Properties.Resources.warning);
                     break;
                 default:
