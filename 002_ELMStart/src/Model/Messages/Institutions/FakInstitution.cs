@@ -170,9 +170,8 @@ namespace ELMStart.Model.Messages.Institutions
                 {
                     return Progress.Status;
                 }
-                // The cast compares against the enum member with underlying value zero, and only
-                // when a status exists.
-                if (ResultPending || Status != null && (int)CompletionStatus == 0)
+                // A completion that is not needed counts here only when a status exists.
+                if (ResultPending || Status != null && CompletionStatus == CompletionInfo.Status.NotNeededd)
                 {
                     return Progress.Completion;
                 }

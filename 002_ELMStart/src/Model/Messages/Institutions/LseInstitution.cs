@@ -156,7 +156,7 @@ namespace ELMStart.Model.Messages.Institutions
                 {
                     return Progress.Status;
                 }
-                if (ResultPending || Status != null && (int)CompletionStatus == 0)
+                if (ResultPending || Status != null && CompletionStatus == CompletionInfo.Status.NotNeededd)
                 {
                     return Progress.Completion;
                 }
