@@ -89,15 +89,15 @@ namespace ELMStart.Model.Messages.Institutions
                 }
                 else if (itemType == typeof(ErrorResponseType))
                 {
-                    ErrorResponseType it = Result.Item as ErrorResponseType;
-                    yield return new Dictionary<string, string>() { { "icon", "error" }, { "institutionId", Name }, { "message", $"{ MessageTexts.ErrorInData } {it.EndUserInformation}" } };
+                    ErrorResponseType error = Result.Item as ErrorResponseType;
+                    yield return new Dictionary<string, string>() { { "icon", "error" }, { "institutionId", Name }, { "message", $"{ MessageTexts.ErrorInData } {error.EndUserInformation}" } };
                 }
                 else if (itemType == typeof(TaxAtSourceProcessingType))
                 {
-                    TaxAtSourceProcessingType tasp = Result.Item as TaxAtSourceProcessingType;
+                    TaxAtSourceProcessingType processing = Result.Item as TaxAtSourceProcessingType;
                     // The expected availability date is shown as day.month.year regardless of
                     // culture.
-                    yield return new Dictionary<string, string>() { { "icon", "wait" }, { "institutionId", Name }, { "message", $"{ MessageTexts.Processing }: {tasp.ExpectedAvailability:dd.MM.yyyy}" } };
+                    yield return new Dictionary<string, string>() { { "icon", "wait" }, { "institutionId", Name }, { "message", $"{ MessageTexts.Processing }: {processing.ExpectedAvailability:dd.MM.yyyy}" } };
                 }
                 else
                 {
@@ -159,10 +159,10 @@ namespace ELMStart.Model.Messages.Institutions
                     yield return new Dictionary<string, string>() { { "icon", "warning" }, { "institutionId", $"{Strings.txtKSTV} {Canton.ToString()}" }, { "message", NotificationPrinter.WarningToString(warning) } };
                 if (Result.Item.GetType() == typeof(TaxAtSourceResultSuccessType))
                 {
-                    TaxAtSourceResultSuccessType tassucc = Result.Item as TaxAtSourceResultSuccessType;
+                    TaxAtSourceResultSuccessType success = Result.Item as TaxAtSourceResultSuccessType;
                     // A success result may hold totals, a DateTime and a persons block in any
                     // order; each item is matched by its runtime type.
-                    foreach (var item in tassucc.Items ?? Enumerable.Empty<Object>())
+                    foreach (var item in success.Items ?? Enumerable.Empty<Object>())
                     {
                         var itemType = item.GetType();
                         if (itemType == typeof(TaxAtSourceTotalsConsumerType))
@@ -183,8 +183,8 @@ namespace ELMStart.Model.Messages.Institutions
                             foreach (var corr in totals.CorrectionMonth ?? Enumerable.Empty<TaxAtSourceTotalsCorrectionMonthType>())
                             {
                                 builder.Clear();
-                                DateTime date2 = DateTime.Parse(corr.Month);
-                                builder.AppendLine($"{MessageTexts.QstCorrection} {date2.ToString("MMM yyyy", Program.ELMMain.AppCulture)}\n");
+                                DateTime correctionMonth = DateTime.Parse(corr.Month);
+                                builder.AppendLine($"{MessageTexts.QstCorrection} {correctionMonth.ToString("MMM yyyy", Program.ELMMain.AppCulture)}\n");
                                 builder.AppendLine($"{MessageTexts.QstTotalsSalary}: CHF {corr.TotalTaxableEarning.ToString(Program.ELMMain.AppCulture)}");
                                 builder.AppendLine($"{MessageTexts.QstTotalsTaxamount}: CHF {corr.TotalTaxAtSource.ToString(Program.ELMMain.AppCulture)}");
                                 builder.AppendLine($"{MessageTexts.QstTotalsCommission}: CHF {corr.TotalCommission.ToString(Program.ELMMain.AppCulture)}\n");
@@ -204,8 +204,8 @@ namespace ELMStart.Model.Messages.Institutions
                         // into account.
                         if (itemType == typeof(DateTime))
                         {
-                            DateTime sct = (DateTime)item;
-                            yield return new Dictionary<string, string>() { { "icon", "ok" }, { "institutionId", $"{Strings.txtKSTV} {Canton.ToString()}" }, { "message", $"{MessageTexts.ChangesUpTo} {sct.ToString("dd.MM.yyyy")}" } };
+                            DateTime changesUpTo = (DateTime)item;
+                            yield return new Dictionary<string, string>() { { "icon", "ok" }, { "institutionId", $"{Strings.txtKSTV} {Canton.ToString()}" }, { "message", $"{MessageTexts.ChangesUpTo} {changesUpTo.ToString("dd.MM.yyyy")}" } };
                         }
                         if (itemType == typeof(TaxAtSourcePersonsType))
                         {
@@ -216,10 +216,10 @@ namespace ELMStart.Model.Messages.Institutions
                             {
                                 // Only the first salary record of each person is looked at; an
                                 // empty list throws.
-                                TaxAtSourceSalaryConsumerType typasal = person.TaxAtSourceSalaries.First();
+                                TaxAtSourceSalaryConsumerType salary = person.TaxAtSourceSalaries.First();
                                 // A confirmed current salary gets no entry of its own; the
                                 // employee number is only collected for the summary.
-                                if (typasal.CurrentConfirmed != null)
+                                if (salary.CurrentConfirmed != null)
                                 {
                                     confirmedEmployees.Add(person.EmployeeNumber);
                                 }
@@ -227,7 +227,7 @@ namespace ELMStart.Model.Messages.Institutions
                                 {
                                     // Each correction becomes one entry that carries the
                                     // employee's number and name.
-                                    foreach (CorrectionResultType corr in typasal.Correction ?? Enumerable.Empty<CorrectionResultType>())
+                                    foreach (CorrectionResultType corr in salary.Correction ?? Enumerable.Empty<CorrectionResultType>())
                                     {
                                         if (corr.Item.GetType() == typeof(ReversalResultType))
                                         {
@@ -290,12 +290,12 @@ namespace ELMStart.Model.Messages.Institutions
                                                     }
                                                     break;
                                                 case ItemChoiceType1.SpecialCategory:
-                                                    string ksc = awaitCorrect.TaxAtSourceCategory.Item as string;
-                                                    builder.AppendLine($"{MessageTexts.QstCorrectionSpecialCode}: {ksc}");
+                                                    string specialCode = awaitCorrect.TaxAtSourceCategory.Item as string;
+                                                    builder.AppendLine($"{MessageTexts.QstCorrectionSpecialCode}: {specialCode}");
                                                     break;
                                                 case ItemChoiceType1.Category:
-                                                    string cat = awaitCorrect.TaxAtSourceCategory.Item as string;
-                                                    builder.AppendLine($"{MessageTexts.QstNewCode}: {cat}");
+                                                    string category = awaitCorrect.TaxAtSourceCategory.Item as string;
+                                                    builder.AppendLine($"{MessageTexts.QstNewCode}: {category}");
                                                     break;
                                             }
 
