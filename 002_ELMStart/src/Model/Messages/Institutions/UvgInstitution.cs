@@ -79,12 +79,12 @@ namespace ELMStart.Model.Messages.Institutions
                             break;
 
                         case ItemChoiceType5.UVGLAAError:
-                            var e = Result.Item as ErrorResponseType;
+                            var error = Result.Item as ErrorResponseType;
                             yield return new Dictionary<string, string>()
                             {
                                 {"icon", "error" },
                                 {"institutionId", Id },
-                                {"message", Properties.MessageTexts.ErrorInData + " " + e.EndUserInformation }
+                                {"message", Properties.MessageTexts.ErrorInData + " " + error.EndUserInformation }
                             };
 
                             break;
@@ -99,12 +99,12 @@ namespace ELMStart.Model.Messages.Institutions
                             break;
 
                         case ItemChoiceType5.UVGLAAProcessing1:
-                            var p = Result.Item as UVGLAAProcessingType;
+                            var processing = Result.Item as UVGLAAProcessingType;
                             yield return new Dictionary<string, string>()
                             {
                                 {"icon", "wait" },
                                 {"institutionId", Id },
-                                {"message", Properties.MessageTexts.Processing + " " + p.ExpectedAvailability.ToString("dd.MM.yyyy") }
+                                {"message", Properties.MessageTexts.Processing + " " + processing.ExpectedAvailability.ToString("dd.MM.yyyy") }
                             };
                             break;
 
