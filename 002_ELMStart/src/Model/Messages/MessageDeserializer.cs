@@ -908,16 +908,16 @@ namespace ELMStart.Model.Messages
         private GetResultFromDeclareSalaryResponse ReadResultFile(string requestID, string institutionID)
         {
             // Search for the result response file.
-            var statusFiles = Directory.GetFiles(Program.ELMMain.Transm.ResponseXmlPath, "*" + requestID + "_3" + institutionID + ".xml", SearchOption.TopDirectoryOnly);
+            var resultFiles = Directory.GetFiles(Program.ELMMain.Transm.ResponseXmlPath, "*" + requestID + "_3" + institutionID + ".xml", SearchOption.TopDirectoryOnly);
 
-            if (statusFiles.Count() > 0)
+            if (resultFiles.Count() > 0)
             {
-                foreach (var file in statusFiles)
+                foreach (var file in resultFiles)
                 {
-                    XmlDocument statusmessage = new XmlDocument();
-                    statusmessage.Load(file);
+                    XmlDocument resultMessage = new XmlDocument();
+                    resultMessage.Load(file);
 
-                    var nodes = statusmessage.GetElementsByTagName("GetResultFromDeclareSalaryResponse", Program.ELMMain.NamespaceURI_DeclarationServiceTypes);
+                    var nodes = resultMessage.GetElementsByTagName("GetResultFromDeclareSalaryResponse", Program.ELMMain.NamespaceURI_DeclarationServiceTypes);
 
                     if (nodes.Count > 0)
                     {
@@ -946,10 +946,10 @@ namespace ELMStart.Model.Messages
         private string GetResultFilename(string requestID, string institutionID)
         {
             // Search for the result response file.
-            var statusFiles = Directory.GetFiles(Program.ELMMain.Transm.ResponseXmlPath, "*" + requestID + "_3" + institutionID + ".xml", SearchOption.TopDirectoryOnly);
-            if (statusFiles.Count() > 0)
+            var resultFiles = Directory.GetFiles(Program.ELMMain.Transm.ResponseXmlPath, "*" + requestID + "_3" + institutionID + ".xml", SearchOption.TopDirectoryOnly);
+            if (resultFiles.Count() > 0)
             {
-                return statusFiles.First();
+                return resultFiles.First();
             }
             return null;
         }
