@@ -38,7 +38,6 @@ namespace ELMStart.Model.Messages
 
                 XmlDocument document = new XmlDocument();
                 document.Load(filename);
-                var root = document.DocumentElement;
 
                 // Checked before validation, so files of other message kinds are skipped without
                 // being validated.
@@ -889,8 +888,7 @@ namespace ELMStart.Model.Messages
 
                     using (StringReader reader = new StringReader(nodes[0].OuterXml))
                     {
-                        GetStatusFromDeclareSalaryResponse statusInfo = ser.Deserialize(reader) as GetStatusFromDeclareSalaryResponse;
-                        return statusInfo;
+                        return ser.Deserialize(reader) as GetStatusFromDeclareSalaryResponse;
                     }
                 }
                 else
@@ -925,8 +923,7 @@ namespace ELMStart.Model.Messages
 
                         using (StringReader reader = new StringReader(nodes[0].OuterXml))
                         {
-                            GetResultFromDeclareSalaryResponse resultInfo = ser.Deserialize(reader) as GetResultFromDeclareSalaryResponse;
-                            return resultInfo;
+                            return ser.Deserialize(reader) as GetResultFromDeclareSalaryResponse;
                         }
                     }
                     else
