@@ -976,22 +976,22 @@ namespace ELMStart.Model.Messages
             else
             {
                 message.Plausibility.CheckingFinished = true;
-                var pd = plausibility as PlausibleNotificationsType;
+                var notifications = plausibility as PlausibleNotificationsType;
 
                 // Missing or empty lists become empty sequences, so consumers never see null Infos
                 // or Warnings.
-                if (pd.Info?.Count() > 0)
+                if (notifications.Info?.Count() > 0)
                 {
-                    message.Plausibility.Infos = pd.Info;
+                    message.Plausibility.Infos = notifications.Info;
                 }
                 else
                 {
                     message.Plausibility.Infos = Enumerable.Empty<NotificationType1>();
                 }
 
-                if (pd.Warning?.Count() > 0)
+                if (notifications.Warning?.Count() > 0)
                 {
-                    message.Plausibility.Warnings = pd.Warning;
+                    message.Plausibility.Warnings = notifications.Warning;
                 }
                 else
                 {
