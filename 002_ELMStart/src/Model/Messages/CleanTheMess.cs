@@ -111,12 +111,12 @@ namespace ELMStart.Model.Messages
             // A file that cannot be read or parsed throws here and stops the cleanup.
             xDoc.Load(fileName);
 
-            object[] o = typeof(RequestContextType).GetCustomAttributes(typeof(System.Xml.Serialization.XmlRootAttribute), true);
+            object[] rootAttributes = typeof(RequestContextType).GetCustomAttributes(typeof(System.Xml.Serialization.XmlRootAttribute), true);
 
             RequestContextType result;
-            if (o.Length == 1)
+            if (rootAttributes.Length == 1)
             {
-                System.Xml.Serialization.XmlRootAttribute att = (System.Xml.Serialization.XmlRootAttribute)o[0];
+                System.Xml.Serialization.XmlRootAttribute att = (System.Xml.Serialization.XmlRootAttribute)rootAttributes[0];
                 System.Xml.XmlNodeList list = xDoc.GetElementsByTagName(att.ElementName, att.Namespace);
                 if (list.Count == 0) return null;
                 using (System.IO.StringReader xmlSR = new StringReader(list[0].OuterXml))
