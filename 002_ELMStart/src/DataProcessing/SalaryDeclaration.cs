@@ -418,7 +418,7 @@ namespace ELMStart.DataProcessing
         }
 
         sd.Company.Staff[i].Particulars.LanguageCode =
-            Tools.GetLanguageCode1(Convert.ToInt32(person["Language"].ToString()));
+            Tools.GetLanguageCodeFromLcid(Convert.ToInt32(person["Language"].ToString()));
         sd.Company.Staff[i].Particulars.LanguageCodeSpecified = true;
 
         sd.Company.Staff[i].Particulars.SocialInsuranceIdentification = new SocialInsuranceIdentificationType();

@@ -150,7 +150,7 @@ namespace ELMStart.Helper
         /// Per.Language is a Windows LCID; its primary language decides (English is kept, other
         /// languages give German).
         /// </summary>
-        public static LanguageCodeType GetLanguageCode1(int lcid)
+        public static LanguageCodeType GetLanguageCodeFromLcid(int lcid)
         {
             switch (lcid & 0x3ff)
             {
