@@ -122,7 +122,7 @@ namespace ELMStart.DataProcessing
 			bool notEmployed = !Tools.GetAllPexRecords(DB, Pid, Program.ELMMain.YearStart, Program.ELMMain.YearEnd).Any();
 
 			bool hasSalaryPayments =
-				Tools.GetSalaryValueForPeriod(DB, Pid, Program.ELMMain.Prm.GetValue((int)PrmKey.AHVNumber),
+				Tools.GetSalaryValueForPeriod(DB, Pid, Program.ELMMain.Prm.GetValue((int)PrmKey.WasPaid),
 					Program.ELMMain.YearStart, Program.ELMMain.YearEnd) > 0
 					? true
 					: false;

@@ -33,7 +33,7 @@ namespace ELMStart.ELM
     /// </summary>
     public enum PrmKey
     {
-        AHVNumber = ElmParameter.Sat_HasPostPayment,
+        WasPaid = ElmParameter.Sat_HasPostPayment,
         ChildGiftByBusiness = ElmParameter.Sat_Fak_ChildAllowancePerAHV
     }
 }
