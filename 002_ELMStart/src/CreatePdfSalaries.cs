@@ -14,7 +14,6 @@ using ELMStart.Model.Messages.Institutions;
 using ELMStart.Properties;
 using Swissdec.Elm.Viewgen.Plugin.Report.Qst;
 using System.Linq;
-using System.Web.UI.WebControls;
 using Swissdec.Elm.Viewgen.Plugin.Report.Ahv;
 using Swissdec.Elm.Viewgen.Plugin.Report.Uvg;
 using System.IO;

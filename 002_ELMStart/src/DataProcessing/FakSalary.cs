@@ -62,7 +62,7 @@ namespace ELMStart.DataProcessing
                 foreach (InsurancePeriod period in this.InsurancePeriods)
                 {
                     DoOnePeriod(rowCnt, period, cnt);
-                    cnt = ++ cnt;
+                    cnt++;
                 }
                 if (savedSalaryTagCount == this.NumberOfSalaryTags)
                     SD.Company.Staff[rowCnt].FAKCAFSalaries = null;

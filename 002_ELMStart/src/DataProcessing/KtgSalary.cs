@@ -71,7 +71,7 @@ namespace ELMStart.DataProcessing
                 foreach (InsurancePeriod period in this.InsurancePeriods)
                 {
                     DoOnePeriod(rowCnt, period, cnt);
-                    cnt = ++cnt;
+                    cnt++;
                 }
             }
         } // Do

@@ -10,7 +10,6 @@ namespace ELMStart.DataProcessing
     using System.Collections.Generic;
     using System.Data;
     using DataProcessing.Totals;
-    using System.Data.SqlClient;
 
     /// <summary>
     /// Builds the supplementary accident insurance (UVGZ/LAAC) salary entries per employee and
